@@ -1,0 +1,62 @@
+// Stand-in for the Unity engine (UnityEngine.Networking): UnityWebRequest.Get over HTTP or a file
+// path. The request runs in the background; the player loop waits for it before the next frame.
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Threading.Tasks;
+using UnityStandIn;
+
+namespace UnityEngine.Networking
+{
+    public class DownloadHandler
+    {
+        public byte[] data { get; internal set; }
+    }
+
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+    }
+
+    public class UnityWebRequest : IDisposable
+    {
+        static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
+        readonly string m_Url;
+
+        UnityWebRequest(string url)
+        {
+            m_Url = url;
+        }
+
+        public DownloadHandler downloadHandler { get; } = new DownloadHandler { data = new byte[0] };
+
+        public bool isNetworkError { get; private set; }
+
+        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri);
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation();
+            Engine.s_Operations.Add(op);
+            Task.Run(async () =>
+            {
+                try
+                {
+                    if (m_Url.StartsWith("http://") || m_Url.StartsWith("https://"))
+                        downloadHandler.data = await s_Client.GetByteArrayAsync(m_Url);
+                    else
+                        downloadHandler.data = File.ReadAllBytes(m_Url.StartsWith("file://") ? new Uri(m_Url).LocalPath : m_Url);
+                }
+                catch (Exception)
+                {
+                    isNetworkError = true;
+                }
+                op.m_Done = true;
+            });
+            return op;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}
