@@ -41,6 +41,9 @@ namespace Player
                 case "key":
                     Inject.Key(Enum.Parse<KeyCode>(rest));
                     break;
+                case "net":
+                    Inject.SetNetwork(rest == "none" ? NetworkReachability.NotReachable : rest == "mobile" ? NetworkReachability.ReachableViaCarrierDataNetwork : NetworkReachability.ReachableViaLocalAreaNetwork);
+                    break;
                 case "pause":
                     Engine.SetPaused(rest == "on");
                     break;

@@ -33,6 +33,16 @@ namespace UnityEngine
         }
     }
 
+    public class TextAsset : Object
+    {
+        public TextAsset(string text)
+        {
+            this.text = text;
+        }
+
+        public string text { get; }
+    }
+
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }

@@ -68,6 +68,7 @@ namespace UnityStandIn
             Paused = false;
             Time.timeScale = 1f;
             Input.Clear();
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Resetting?.Invoke();
             Directory.CreateDirectory(persistentDataPath);
             Application.s_PersistentDataPath = Path.GetFullPath(persistentDataPath);

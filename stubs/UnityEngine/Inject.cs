@@ -94,6 +94,8 @@ namespace UnityStandIn
 
         public static void Key(KeyCode key) => Input.PressKey(key);
 
+        public static void SetNetwork(NetworkReachability reachability) => Application.internetReachability = reachability;
+
         public static bool Type(GameObject go, string text)
         {
             InputField field = go.GetComponent<InputField>();

@@ -72,8 +72,18 @@ namespace UnityEngine
         }
     }
 
+    public enum NetworkReachability
+    {
+        NotReachable,
+        ReachableViaCarrierDataNetwork,
+        ReachableViaLocalAreaNetwork
+    }
+
     public static class Application
     {
+        /// <summary>Wi-Fi unless the Player says otherwise (`net none|mobile|wifi`).</summary>
+        public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+
         internal static string s_PersistentDataPath = Path.GetFullPath("PlayerData");
 
         public static string persistentDataPath => s_PersistentDataPath;

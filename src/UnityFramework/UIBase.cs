@@ -1,0 +1,50 @@
+using UnityEngine;
+
+namespace UnityFramework
+{
+    /// <summary>
+    /// Base of every screen. UIManager calls OnCreate once, then OnVisible and GetIntentHandle on
+    /// each open; OnStop before the screen is destroyed; OnResume when the screen above it closes;
+    /// OnBackPressed for the back key.
+    /// </summary>
+    public class UIBase : MonoBehaviour
+    {
+        protected bool _handelAble = true;
+
+        public EUITYPE UIType { get; internal set; }
+
+        public virtual void OnCreate()
+        {
+        }
+
+        public virtual void OnVisible()
+        {
+        }
+
+        public virtual void OnStop()
+        {
+        }
+
+        public virtual void OnResume()
+        {
+            _handelAble = true;
+        }
+
+        public virtual void OnBackPressed()
+        {
+        }
+
+        public virtual void OnDestroy()
+        {
+        }
+
+        protected virtual void GetIntentHandle(UIIntent intent)
+        {
+        }
+
+        internal void HandleIntent(UIIntent intent)
+        {
+            GetIntentHandle(intent);
+        }
+    }
+}
