@@ -8,6 +8,8 @@ namespace UnityFramework
     {
         None,
         MainMenu,
+        Task,
+        ExperienceActivate,
         LoadingSimple,
         LoadingGame,
         TipWindow,

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine.Networking): UnityWebRequest.Get over HTTP or a file
-// path. The request runs in the background; the player loop waits for it before the next frame.
+// path, and Post of a form over HTTP. The request runs in the background; the player loop waits
+// for it before the next frame.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -11,6 +13,8 @@ namespace UnityEngine.Networking
     public class DownloadHandler
     {
         public byte[] data { get; internal set; }
+
+        public string text => System.Text.Encoding.UTF8.GetString(data);
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
@@ -21,6 +25,7 @@ namespace UnityEngine.Networking
     {
         static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
         readonly string m_Url;
+        Dictionary<string, string> m_Form;
 
         UnityWebRequest(string url)
         {
@@ -33,6 +38,8 @@ namespace UnityEngine.Networking
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri);
 
+        public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields) => new UnityWebRequest(uri) { m_Form = formFields };
+
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation();
@@ -41,7 +48,12 @@ namespace UnityEngine.Networking
             {
                 try
                 {
-                    if (m_Url.StartsWith("http://") || m_Url.StartsWith("https://"))
+                    if (m_Form != null)
+                    {
+                        HttpResponseMessage response = await s_Client.PostAsync(m_Url, new FormUrlEncodedContent(m_Form));
+                        downloadHandler.data = await response.EnsureSuccessStatusCode().Content.ReadAsByteArrayAsync();
+                    }
+                    else if (m_Url.StartsWith("http://") || m_Url.StartsWith("https://"))
                         downloadHandler.data = await s_Client.GetByteArrayAsync(m_Url);
                     else
                         downloadHandler.data = File.ReadAllBytes(m_Url.StartsWith("file://") ? new Uri(m_Url).LocalPath : m_Url);

@@ -11,15 +11,34 @@ namespace Game.Tests
     {
         readonly StringWriter m_Out = new StringWriter();
         readonly TextWriter m_Console = Console.Out;
+        bool m_Keep;
 
-        public Play(string component)
+        /// <summary>Starts the component; with a server, the game's server stand-in runs on a free loopback port for it.</summary>
+        public Play(string component, bool server = false, string dataPath = null)
         {
-            DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Console.SetOut(m_Out);
+            if (server)
+            {
+                Server = new GameServer.Server();
+                Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + Server.Start(0) + "/");
+            }
             Player.Host.Start(component, DataPath);
         }
 
         public string DataPath { get; }
+
+        public GameServer.Server Server { get; }
+
+        /// <summary>Ends the run (OnDisable, OnDestroy, PlayerPrefs saved) but keeps the data folder.</summary>
+        public string Quit()
+        {
+            Do("quit");
+            Server?.Stop();
+            Console.SetOut(m_Console);
+            m_Keep = true;
+            return DataPath;
+        }
 
         public string Output => m_Out.ToString();
 
@@ -41,7 +60,10 @@ namespace Game.Tests
         {
             Console.SetOut(m_Console);
             UnityStandIn.Engine.Quit();
-            Directory.Delete(DataPath, true);
+            Server?.Stop();
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+            if (!m_Keep && Directory.Exists(DataPath))
+                Directory.Delete(DataPath, true);
         }
     }
 }

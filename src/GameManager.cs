@@ -1,0 +1,70 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using UnityFramework;
+
+/// <summary>
+/// The game's start: loads the tables, the UI and the settings, restores the saved user, opens
+/// the main menu with the resource check above it, and shows the trial-course tip once.
+/// </summary>
+public class GameManager : MonoBehaviour
+{
+    public static GameManager Instance { get; private set; }
+
+    private bool _showedExperienceTip;
+
+    private void Awake()
+    {
+        Instance = this;
+    }
+
+    private void Start()
+    {
+        StartCoroutine(IE_Init());
+    }
+
+    private IEnumerator IE_Init()
+    {
+        ULog.Instance.Init();
+        yield return XmlManager.Instance.WaitParseXml(null);
+        yield return UIManager.Instance.Init();
+        yield return ConfigManager.Instance.Init();
+        ProxyPlayer.Instance.LoadLocalUserInfo();
+        BroadcastManager.AddListener<bool>((ushort)HallMsgId.RefreshMenuByLoginInfo, OnLogin);
+        PlayCommonBgm();
+        UIManager.Instance.OpenUI(EUITYPE.MainMenu);
+        UIManager.Instance.OpenUI(EUITYPE.UpdateRes);
+        CheckExperienceTip();
+    }
+
+    private void OnDestroy()
+    {
+        BroadcastManager.RemoveListener<bool>((ushort)HallMsgId.RefreshMenuByLoginInfo, OnLogin);
+        ProxyPlayer.Instance.SaveLocalUserInfo();
+    }
+
+    public void SetShowedExperienceTip()
+    {
+        _showedExperienceTip = true;
+    }
+
+    public void PlayCommonBgm()
+    {
+        AudioManager.Instance.PlayMusic(Resources.Load<AudioClip>("Audio/CommonBgm"));
+    }
+
+    private void OnLogin(bool success)
+    {
+        CheckExperienceTip();
+    }
+
+    /// <summary>Opens the trial-course tip while the trial runs, unless it was shown already.</summary>
+    private void CheckExperienceTip()
+    {
+        var gameInfo = ProxyPlayer.Instance.CurrentUserInfo.GameInfo;
+        if (!_showedExperienceTip && !gameInfo.ExperienceOpened && gameInfo.ExperienceDueDate > DateTimeOffset.Now.ToUnixTimeSeconds())
+        {
+            UIManager.Instance.OpenUI(EUITYPE.ExperienceActivate);
+        }
+    }
+}

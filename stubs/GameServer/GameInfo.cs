@@ -1,0 +1,16 @@
+namespace GameServer
+{
+    /// <summary>A user's game progress (the client's UserGameInfo).</summary>
+    public class GameInfo
+    {
+        public int CoinTotal;
+        public int UserLevel = 1;
+        /// <summary>Experience within the current level.</summary>
+        public int Exp;
+        public string HeadDress = "";
+        public string LastDressCityId = "";
+        /// <summary>End of the trial course, Unix seconds; 0 is none.</summary>
+        public long ExperienceDueDate;
+        public bool ExperienceOpened;
+    }
+}

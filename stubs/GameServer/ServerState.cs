@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+namespace GameServer
+{
+    /// <summary>Everything the server keeps, loaded from seed.json (snake_case keys).</summary>
+    public class ServerState
+    {
+        public int PauthValidDays = 30;
+        public string HotVersion = "1";
+        public List<User> Users = new List<User>();
+
+        /// <summary>Null when no user has the id.</summary>
+        public User FindUser(string id)
+        {
+            return Users.Find(u => u.Id == id);
+        }
+    }
+}
