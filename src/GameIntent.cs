@@ -1,0 +1,14 @@
+/// <summary>
+/// What GameController.Begin starts: the game GameID for the exercise ID.
+/// </summary>
+public class GameIntent
+{
+    public EGAME_TYPE Type;
+    public string ID;
+    public int Index;
+    public bool NeedRookieGuide;
+    /// <summary>The best score before this round.</summary>
+    public int HistoryScore;
+    public string GameID;
+    public bool IsGuideLevel;
+}
