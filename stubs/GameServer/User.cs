@@ -22,6 +22,12 @@ namespace GameServer
         /// <summary>Archives by level id (lessons) and by exercise type: the fields as posted.</summary>
         public Dictionary<string, Dictionary<string, string>> TeachArchives = new Dictionary<string, Dictionary<string, string>>();
         public Dictionary<string, Dictionary<string, string>> ExerciseArchives = new Dictionary<string, Dictionary<string, string>>();
+        /// <summary>The task board, as the client reads it (TaskMessage).</summary>
+        public List<UserTask> Tasks = new List<UserTask>();
+        /// <summary>Ids of the owned head decorations.</summary>
+        public List<string> HeadDresses = new List<string>();
+        /// <summary>The levels whose reward was claimed.</summary>
+        public List<int> LevelRewards = new List<int>();
 
         /// <summary>Never seeded: only Server.SetPaid changes it.</summary>
         [JsonIgnore]
