@@ -244,7 +244,7 @@ public class UITask : UIBase
     private void UpdateUserInfo()
     {
         UserAccountInfo userInfo = GetUserInfo();
-        _headDisplayer.Init(userInfo.UserIconId, userInfo.GameInfo.HeadDress);
+        _headDisplayer.Init(userInfo.UserIconId, userInfo.GameInfo.HeadDress, true);
         _nameTxt.text = userInfo.UserName;
         // Sex value 2 selects the women icon; any other value shows the man icon.
         _sexImg.sprite = userInfo.UserSex == 2 ? _resProvider.GetSprite("Women") : _resProvider.GetSprite("Man");

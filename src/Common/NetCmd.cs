@@ -11,6 +11,14 @@ namespace Common.Const
         public const string ExperienceOpened = "experience_opened";
         public const string UploadTeachArchive = "upload_teach_archive";
         public const string UploadExerciseArchive = "upload_exercise_archive";
+        public const string GetTask = "get_task";
+        public const string GetTaskReward = "get_task_reward";
+        public const string GetAllTaskReward = "get_all_task_reward";
+        public const string GetHeadDress = "get_head_dress";
+        public const string UpdateHeadDress = "update_head_dress";
+        public const string GetLevelRewardInfo = "get_level_reward_info";
+        public const string GetLevelReward = "get_level_reward";
+        public const string UpdateUserInfo = "update_user_info";
         public const string HotManifest = "hot_manifest";
         public const string HotFile = "hot/";
     }
