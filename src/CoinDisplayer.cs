@@ -4,7 +4,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// A coin counter; a gain flies a coin from where it was earned into the counter, which then
-/// shows the new count.
+/// shows the new count. Following player data, it shows the cached coin total whenever that
+/// changes.
 /// </summary>
 public class CoinDisplayer : MonoBehaviour
 {
@@ -14,15 +15,21 @@ public class CoinDisplayer : MonoBehaviour
     private Transform _flyCoin;
 
     private int _coinCnt;
+    private bool _followPlayerData;
 
-    /// <summary>
-    /// followPlayerData is set by the screens that stay open on the player's coins; they call Init
-    /// again whenever they open, so the count given is all that is shown.
-    /// </summary>
-    public void Init(int coinCnt, bool followPlayerData = false)
+    public void Init(int coinCnt, bool followPlayerData = true)
     {
+        _followPlayerData = followPlayerData;
         _flyCoin.gameObject.SetActive(false);
         SetCoin(coinCnt);
+    }
+
+    private void Update()
+    {
+        if (_followPlayerData && ProxyPlayer.Instance.CurrentUserInfo.GameInfo.CoinTotal != _coinCnt)
+        {
+            SetCoin(ProxyPlayer.Instance.CurrentUserInfo.GameInfo.CoinTotal);
+        }
     }
 
     /// <summary>Returns the animation's length in seconds.</summary>
