@@ -4,7 +4,8 @@ using UnityEngine;
 using UnityFramework;
 
 /// <summary>
-/// The game's start: loads the tables, the UI and the settings, restores the saved user, opens
+/// The game's start: loads the tables, the UI and the settings, restores the saved user, starts
+/// the rest reminder and the teenager lock, opens
 /// the main menu with the resource check above it, and shows the trial-course tip once.
 /// </summary>
 public class GameManager : MonoBehaviour
@@ -30,6 +31,9 @@ public class GameManager : MonoBehaviour
         yield return UIManager.Instance.Init();
         yield return ConfigManager.Instance.Init();
         ProxyPlayer.Instance.LoadLocalUserInfo();
+        GameRest.Instance.Init();
+        InvokeRepeating("OnSecondPassed", 1f, 1f);
+        TeenagerLockTimeUtil.Instance.Init();
         BroadcastManager.AddListener<bool>((ushort)HallMsgId.RefreshMenuByLoginInfo, OnLogin);
         PlayCommonBgm();
         UIManager.Instance.OpenUI(EUITYPE.MainMenu);
@@ -53,8 +57,19 @@ public class GameManager : MonoBehaviour
         AudioManager.Instance.PlayMusic(Resources.Load<AudioClip>("Audio/CommonBgm"));
     }
 
+    /// <summary>Each second of play counts towards the rest reminder.</summary>
+    private void OnSecondPassed()
+    {
+        GameRest.Instance.TimePassed(1);
+    }
+
+    /// <summary>The signed-in user's rest time from the server restarts the rest count.</summary>
     private void OnLogin(bool success)
     {
+        if (success)
+        {
+            BroadcastManager.Broadcast<int>(EngineEvent.ON_REST_TIME_UPDATE, ProxyPlayer.Instance.RestTime);
+        }
         CheckExperienceTip();
     }
 
