@@ -13,9 +13,16 @@ namespace Game.Tests
         readonly TextWriter m_Console = Console.Out;
         bool m_Keep;
 
-        /// <summary>Starts the component; with a server, the game's server stand-in runs on a free loopback port for it.</summary>
-        public Play(string component, bool server = false, string dataPath = null)
+        /// <summary>
+        /// Starts the component; with a server, the game's server stand-in runs on a free loopback port for it.
+        /// The local clock reads about the given hour (a time zone is chosen), so runs do not depend on when they start.
+        /// </summary>
+        public Play(string component, bool server = false, string dataPath = null, int hour = 12)
         {
+            int offset = ((hour - DateTime.UtcNow.Hour) % 24 + 24) % 24;
+            offset = offset > 12 ? offset - 24 : offset;
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (offset > 0 ? "-" : "+") + Math.Abs(offset));
+            TimeZoneInfo.ClearCachedData();
             DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Console.SetOut(m_Out);
             if (server)

@@ -11,15 +11,14 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The rest reminder and the teenager lock. The night window is the real clock's, so expectations read DateTime.Now.</summary>
+    /// <summary>The rest reminder and the teenager lock. Play sets the local clock to about noon unless a test asks for another hour.</summary>
     public class PlayTimeTests
     {
         const string Lock = "UIRoot/UITeenagerLock";
-        static bool Night => DateTime.Now.Hour < 6 || DateTime.Now.Hour >= 22;
         static bool Open(string ui) => Engine.Find("UIRoot/" + ui) != null;
         static string Text(string path) => Engine.Find(path).GetComponent<Text>().text;
 
-        /// <summary>Starts the game, with saved prefs if given, past the night lock when it is night.</summary>
+        /// <summary>Starts the game at about noon, with saved prefs if given.</summary>
         static Play Start(string prefs = null)
         {
             string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
@@ -28,8 +27,6 @@ namespace Game.Tests
                 File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), prefs);
             Play play = new Play("GameManager", server: true, dataPath: data);
             play.Do("wait 1");
-            if (Night)
-                Pass(play);
             return play;
         }
 
@@ -160,14 +157,16 @@ namespace Game.Tests
         [Fact]
         public void Night_LockOpensOutside6To22()
         {
-            using Play play = new Play("GameManager", server: true);
-            play.Do("wait 1");
-            Assert.Equal(Night, Open("UITeenagerLock"));
-            double toEnd = (DateTime.Today.AddHours(22) - DateTime.Now).TotalSeconds;
-            if (Night)
+            using (Play night = new Play("GameManager", server: true, hour: 23))
+            {
+                night.Do("wait 1");
                 Assert.Contains("休息时间", Text(Lock + "/_txtTip"));
-            else
-                Assert.InRange(double.Parse(Regex.Match(play.Output, @"距离22点还有（秒）：([\d.]+)").Groups[1].Value), toEnd, toEnd + 5);
+            }
+            using Play play = new Play("GameManager", server: true, hour: 12);
+            play.Do("wait 1");
+            Assert.False(Open("UITeenagerLock"));
+            double toEnd = (DateTime.Today.AddHours(22) - DateTime.Now).TotalSeconds;
+            Assert.InRange(double.Parse(Regex.Match(play.Output, @"距离22点还有（秒）：([\d.]+)").Groups[1].Value), toEnd, toEnd + 5);
         }
 
         [Fact]
