@@ -175,7 +175,7 @@ public class EditorGameTest : MonoBehaviour
     }
     private void LoadTVFitModuleDone(AssetItem loadItem)
     {
-        if (loadItem.AssetStage == EASSETSTAGE.LOAD_DONE)
+        if (loadItem.AssetStage == EASSETSTAGE.LOADED)
         {
             // The asset is unloaded right after it is instantiated. The instance stays in the
             // scene.

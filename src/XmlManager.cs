@@ -27,6 +27,8 @@ public class XmlManager
 
     public UserLevelXml UserLevelData { get; private set; }
 
+    public MathWorld.MathWorldCityXml MathWorldCityData { get; private set; }
+
     public IEnumerator WaitParseXml(Callback<float> onProgress)
     {
         Parse();
@@ -46,6 +48,7 @@ public class XmlManager
         _doc = new XmlDocument();
         _doc.LoadXml(Resources.Load<TextAsset>("Config/GameData").text);
         UserLevelData = new UserLevelXml(Rows("UserLevel"));
+        MathWorldCityData = new MathWorld.MathWorldCityXml(Rows("MathWorldCity"));
     }
 
     /// <summary>The rows of one table: the elements with that name.</summary>

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityFramework;
 
 namespace Common.Data
@@ -16,6 +17,8 @@ namespace Common.Data
         public long ExperienceDueDate { get; set; }
         /// <summary>The trial notice has been opened (ProxyPlayer.SetOpenedExperienceActivete).</summary>
         public bool ExperienceOpened { get; set; }
+        /// <summary>The math-world cities the server has unlocked.</summary>
+        public List<string> UnlockCityIds { get; set; }
 
         public UserGameInfo(Hashtable ht)
         {
@@ -28,6 +31,7 @@ namespace Common.Data
             long.TryParse(HashtableUtility.GetSafeStringValue(ht, "experience_due_date"), out dueDate);
             ExperienceDueDate = dueDate;
             ExperienceOpened = ht != null && true.Equals(ht["experience_opened"]);
+            UnlockCityIds = new List<string>(HashtableUtility.GetArrayValueByArrayList<string>(ht, "unlock_city_ids") ?? new string[0]);
         }
 
         public Hashtable ToHash()
@@ -40,6 +44,7 @@ namespace Common.Data
             ht["last_dress_city_id"] = LastDressCityId;
             ht["experience_due_date"] = ExperienceDueDate;
             ht["experience_opened"] = ExperienceOpened;
+            ht["unlock_city_ids"] = UnlockCityIds;
             return ht;
         }
     }

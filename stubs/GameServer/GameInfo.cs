@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace GameServer
 {
     /// <summary>A user's game progress (the client's UserGameInfo).</summary>
@@ -9,6 +11,8 @@ namespace GameServer
         public int Exp;
         public string HeadDress = "";
         public string LastDressCityId = "";
+        /// <summary>The math-world cities unlocked (the unlock request).</summary>
+        public List<string> UnlockCityIds = new List<string>();
         /// <summary>End of the trial course, Unix seconds; 0 is none.</summary>
         public long ExperienceDueDate;
         public bool ExperienceOpened;

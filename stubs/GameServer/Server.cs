@@ -56,6 +56,7 @@ namespace GameServer
             Codec = new Codec(Path.Combine(RepoRoot, "Assets", "Resources", "Config", "GameConfig.json"));
             PlayerHandlers.Register(this);
             HotUpdateHandlers.Register(this);
+            MathWorldHandlers.Register(this);
         }
 
         /// <summary>Adds a command. A handler with needUser gets Request.User set from the pauth field.</summary>

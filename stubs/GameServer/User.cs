@@ -22,6 +22,10 @@ namespace GameServer
         /// <summary>Archives by level id (lessons) and by exercise type: the fields as posted.</summary>
         public Dictionary<string, Dictionary<string, string>> TeachArchives = new Dictionary<string, Dictionary<string, string>>();
         public Dictionary<string, Dictionary<string, string>> ExerciseArchives = new Dictionary<string, Dictionary<string, string>>();
+        /// <summary>Math world: saved lands by city and land id; dresses owned and not placed, and the new ones, by type and id.</summary>
+        public Dictionary<string, Dictionary<string, Land>> Cities = new Dictionary<string, Dictionary<string, Land>>();
+        public Dictionary<string, Dictionary<string, int>> Dresses = new Dictionary<string, Dictionary<string, int>>();
+        public Dictionary<string, List<string>> NewTags = new Dictionary<string, List<string>>();
 
         /// <summary>Never seeded: only Server.SetPaid changes it.</summary>
         [JsonIgnore]
