@@ -28,6 +28,7 @@ public class XmlManager
     public UserLevelXml UserLevelData { get; private set; }
 
     public ExerciseXml ExerciseData { get; private set; }
+    public MathWorld.MathWorldCityXml MathWorldCityData { get; private set; }
 
     public IEnumerator WaitParseXml(Callback<float> onProgress)
     {
@@ -49,6 +50,7 @@ public class XmlManager
         _doc.LoadXml(Resources.Load<TextAsset>("Config/GameData").text);
         UserLevelData = new UserLevelXml(Rows("UserLevel"));
         ExerciseData = new ExerciseXml(Rows("Exercise"));
+        MathWorldCityData = new MathWorld.MathWorldCityXml(Rows("MathWorldCity"));
     }
 
     /// <summary>The rows of one table: the elements with that name.</summary>

@@ -19,6 +19,12 @@ namespace Common.Const
         public const string GetLevelRewardInfo = "get_level_reward_info";
         public const string GetLevelReward = "get_level_reward";
         public const string UpdateUserInfo = "update_user_info";
+        public const string MathCityArchive = "math_city_archive";
+        public const string MathUnlockCity = "math_unlock_city";
+        public const string MathDressAsset = "math_dress_asset";
+        public const string MathBuyDress = "math_buy_dress";
+        public const string MathUploadLand = "math_upload_land";
+        public const string MathRemoveNewTag = "math_remove_new_tag";
         public const string HotManifest = "hot_manifest";
         public const string HotFile = "hot/";
     }

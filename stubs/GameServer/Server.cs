@@ -57,6 +57,7 @@ namespace GameServer
             PlayerHandlers.Register(this);
             HotUpdateHandlers.Register(this);
             TaskHandlers.Register(this);
+            MathWorldHandlers.Register(this);
         }
 
         /// <summary>Adds a command. A handler with needUser gets Request.User set from the pauth field.</summary>

@@ -28,6 +28,10 @@ namespace GameServer
         public List<string> HeadDresses = new List<string>();
         /// <summary>The levels whose reward was claimed.</summary>
         public List<int> LevelRewards = new List<int>();
+        /// <summary>Math world: saved lands by city and land id; dresses owned and not placed, and the new ones, by type and id.</summary>
+        public Dictionary<string, Dictionary<string, Land>> Cities = new Dictionary<string, Dictionary<string, Land>>();
+        public Dictionary<string, Dictionary<string, int>> Dresses = new Dictionary<string, Dictionary<string, int>>();
+        public Dictionary<string, List<string>> NewTags = new Dictionary<string, List<string>>();
 
         /// <summary>Never seeded: only Server.SetPaid changes it.</summary>
         [JsonIgnore]
