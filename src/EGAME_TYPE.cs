@@ -4,4 +4,5 @@
 public enum EGAME_TYPE
 {
     Exercise,
+    Lesson,
 }

@@ -8,6 +8,11 @@ using UnityFramework;
 /// </summary>
 public class GameBase : MonoBehaviour
 {
+    // A lesson's result screen stays up this long (its gains fly in, then the guide's voice).
+    private const float TEACH_GAME_OVER_TIME = 5f;
+    // What a guest earns for a lesson level's first pass: these coins and an experience point a topic.
+    private const int TEACH_FIRST_PASS_COINS = 5;
+
     [SerializeField]
     private int _topicCount = 5;
     [SerializeField]
@@ -40,11 +45,12 @@ public class GameBase : MonoBehaviour
 
     /// <summary>
     /// The answer to the current topic: a right one scores, a wrong one costs a heart. The game is
-    /// lost when the hearts run out and won after the last topic.
+    /// lost when the hearts run out and won after the last topic. A lesson's topic is tried
+    /// again until it is right.
     /// </summary>
     protected void Answer(bool isRight)
     {
-        if (_isOver)
+        if (_isOver || (!isRight && _intent.Type == EGAME_TYPE.Lesson))
         {
             return;
         }
@@ -61,7 +67,14 @@ public class GameBase : MonoBehaviour
         if (_hp == 0 || _topicIndex == _topicCount)
         {
             _isOver = true;
-            ExerciseGameOver(_hp > 0);
+            if (_intent.Type == EGAME_TYPE.Lesson)
+            {
+                LessonGameOver();
+            }
+            else
+            {
+                ExerciseGameOver(_hp > 0);
+            }
             return;
         }
         _topicIndex++;
@@ -71,8 +84,88 @@ public class GameBase : MonoBehaviour
     /// <summary>The round is dropped and the picker comes back.</summary>
     private void OnTryQuit()
     {
+        if (_intent.Type == EGAME_TYPE.Lesson)
+        {
+            BackToTeachLevelChoose();
+            return;
+        }
         GameController.Instance.Quit();
         UIManager.Instance.OpenUI(EUITYPE.ExerciseChoose);
+    }
+
+    /// <summary>The lesson picker comes back with the window of the lesson chosen last.</summary>
+    private void BackToTeachLevelChoose()
+    {
+        GameController.Instance.Quit();
+        UIIntent intent = new UIIntent(EUITYPE.TeachLevelChoose);
+        intent.PutExtra("isBackFromGame", true);
+        UIManager.Instance.OpenUI(intent);
+    }
+
+    /// <summary>
+    /// A lesson level is passed: it counts as today's lesson and its archive is uploaded (the
+    /// server gives the first pass's gains); a guest's gains are counted here. TeachGameOver then
+    /// shows them, and after the guide level the lesson guide is done.
+    /// </summary>
+    private void LessonGameOver()
+    {
+        ProxyPlayer.Instance.AddTodayLearnPlayTimes();
+        var gameInfo = ProxyPlayer.Instance.CurrentUserInfo.GameInfo;
+        int coinBefore = gameInfo.CoinTotal;
+        int expBefore = gameInfo.EXP;
+        LevelInfo level = ProxyGame.Instance.GetLevelInfo(_intent.ID, _intent.Index);
+        LevelArchiveData archive = new LevelArchiveData(level.Type, level.LevelID, level.ModuleID, level.LessonID, level.IndexInLesson);
+        archive.TopicCount = _topicCount;
+        archive.UpdateTime = TimeUtility.GetTimeStamp(DateTime.Now);
+        if (!ProxyPlayer.Instance.IsLogin)
+        {
+            if (ProxyGame.Instance.TeachArchive.GetLevelArchive(level.LevelID) == null)
+            {
+                gameInfo.CoinTotal += TEACH_FIRST_PASS_COINS;
+                gameInfo.EXP += _topicCount;
+            }
+            ShowTeachGameOver(archive, coinBefore, expBefore);
+            return;
+        }
+        ProxyNetData.Instance.UploadSingleTeachArchive(ProxyPlayer.Instance.CurrentUserInfo.PAuth, archive.ModuleID, archive.LessonID, archive.IndexInLesson,
+            archive.LevelID, archive.TopicCount, archive.UpdateTime, (int)archive.Type, handle =>
+        {
+            // A failed upload earns nothing.
+            NetResultData result = CmdRequestData.GetResultData(handle, false);
+            if (result.ErrorCode == EERRORCODE.RequestSuccess)
+            {
+                gameInfo.CoinTotal = Convert.ToInt32(result.ResultData["coin_total"]);
+                gameInfo.EXP = Convert.ToInt32(result.ResultData["exp"]);
+            }
+            ShowTeachGameOver(archive, coinBefore, expBefore);
+        });
+    }
+
+    private void ShowTeachGameOver(LevelArchiveData archive, int coinBefore, int expBefore)
+    {
+        var gameInfo = ProxyPlayer.Instance.CurrentUserInfo.GameInfo;
+        ProxyGame.Instance.TeachArchive.SaveLevelArchive(archive);
+        ProxyPlayer.Instance.SaveLocalUserInfo();
+        UIIntent intent = new UIIntent(EUITYPE.TeachGameOver);
+        intent.PutExtra("needPlayGuideAudio", _intent.IsGuideLevel);
+        intent.PutExtra("needShowAdd", gameInfo.CoinTotal > coinBefore || gameInfo.EXP > expBefore);
+        intent.PutExtra("addCoinCnt", gameInfo.CoinTotal - coinBefore);
+        intent.PutExtra("addEXPCnt", gameInfo.EXP - expBefore);
+        intent.PutExtra("initCoinCnt", coinBefore);
+        intent.PutExtra("initGrade", gameInfo.UserLevel);
+        intent.PutExtra("initEXPValue", expBefore);
+        intent.PutExtra("nextEXPValue", XmlManager.Instance.UserLevelData.GetLevelExp(gameInfo.UserLevel + 1));
+        UIManager.Instance.OpenUI(intent);
+        Delay.DelayInvoke(this, () =>
+        {
+            UIManager.Instance.CloseUI(EUITYPE.TeachGameOver);
+            if (_intent.IsGuideLevel)
+            {
+                PlayerPrefs.SetInt(UITeachLevelChoose.SAVEKEY_GUIDE_SHOWED, 1);
+                PlayerPrefs.Save();
+            }
+            BackToTeachLevelChoose();
+        }, TEACH_GAME_OVER_TIME);
     }
 
     /// <summary>

@@ -2,8 +2,9 @@ using UnityEngine;
 using UnityFramework;
 
 /// <summary>
-/// Starts and ends the mini-games: Begin closes the picker, opens the in-game overlay and starts
-/// the game of the intent's GameID; Quit ends it and broadcasts 2002.
+/// Starts and ends the mini-games: Begin closes the picker (and a lesson's loading screen), opens
+/// the in-game overlay (GameCommon for lessons) and starts the game of the intent's GameID; Quit
+/// ends it and broadcasts 2002.
 /// </summary>
 public class GameController
 {
@@ -30,12 +31,15 @@ public class GameController
     public void Begin(GameIntent intent)
     {
         DestroyGame();
-        UIManager.Instance.CloseUI(EUITYPE.ExerciseChoose);
-        UIManager.Instance.OpenUI(EUITYPE.ExerciseGame);
+        bool isLesson = intent.Type == EGAME_TYPE.Lesson;
+        UIManager.Instance.CloseUI(isLesson ? EUITYPE.TeachLevelChoose : EUITYPE.ExerciseChoose);
+        UIManager.Instance.CloseUI(EUITYPE.LoadingGame);
+        UIManager.Instance.OpenUI(isLesson ? EUITYPE.GameCommon : EUITYPE.ExerciseGame);
         GameObject go = Object.Instantiate(Resources.Load<GameObject>(GAME_PREFAB));
         go.name = "Game";
         _game = go.GetComponent<GameBase>();
-        ProxyGame.Instance.SetEntered(intent.Type, intent.ID);
+        // A lesson's first entry is kept per level.
+        ProxyGame.Instance.SetEntered(intent.Type, isLesson ? ProxyGame.Instance.GetLevelInfo(intent.ID, intent.Index).LevelID : intent.ID);
         _game.Begin(intent);
     }
 
@@ -44,6 +48,7 @@ public class GameController
     {
         DestroyGame();
         UIManager.Instance.CloseUI(EUITYPE.ExerciseGame);
+        UIManager.Instance.CloseUI(EUITYPE.GameCommon);
         BroadcastManager.Broadcast(2002);
     }
 

@@ -1,5 +1,6 @@
 /// <summary>
-/// What GameController.Begin starts: the game GameID for the exercise ID.
+/// What GameController.Begin starts: the game GameID for the exercise ID, or for a lesson level
+/// (ID the lesson, Index the level's IndexInLesson, LevelIndex the level within the game).
 /// </summary>
 public class GameIntent
 {
@@ -11,4 +12,6 @@ public class GameIntent
     public int HistoryScore;
     public string GameID;
     public bool IsGuideLevel;
+    public string ModuleID;
+    public int LevelIndex;
 }

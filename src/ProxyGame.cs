@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The game's content and the player's progress in it: the exercises with the user's best
-/// scores, and which games were entered before (both kept in PlayerPrefs).
+/// scores, the lessons with their archives, and which games were entered before (all kept in
+/// PlayerPrefs).
 /// </summary>
 public class ProxyGame
 {
@@ -24,6 +25,13 @@ public class ProxyGame
         }
     }
 
+    private readonly TeachArchive _teachArchive = new TeachArchive();
+
+    public TeachArchive TeachArchive
+    {
+        get { return _teachArchive; }
+    }
+
     /// <summary>Every exercise of the table, in order, with the current user's best scores.</summary>
     public ExerciseInfo[] GetAllExerciseInfo()
     {
@@ -34,6 +42,24 @@ public class ProxyGame
     public ExerciseInfo GetExerciseInfo(string id)
     {
         return Array.Find(GetAllExerciseInfo(), info => info.ID == id);
+    }
+
+    /// <summary>The lesson table's modules, in order.</summary>
+    public TeachModuleInfo[] GetAllTeachModuleInfo()
+    {
+        return XmlManager.Instance.TeachData.Modules;
+    }
+
+    /// <summary>Null when no lesson level has the id.</summary>
+    public LevelInfo GetLevelInfo(string levelId)
+    {
+        return XmlManager.Instance.TeachData.Levels.Find(l => l.LevelID == levelId);
+    }
+
+    /// <summary>The game level at that index of the lesson (a lesson's GameIntent).</summary>
+    public LevelInfo GetLevelInfo(string lessonId, int indexInLesson)
+    {
+        return XmlManager.Instance.TeachData.Levels.Find(l => l.LessonID == lessonId && l.IndexInLesson == indexInLesson && l.Type == ELEVELTYPE.Game);
     }
 
     /// <summary>Keeps the score when it beats the user's best.</summary>

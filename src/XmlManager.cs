@@ -29,6 +29,8 @@ public class XmlManager
 
     public ExerciseXml ExerciseData { get; private set; }
 
+    public TeachXml TeachData { get; private set; }
+
     public IEnumerator WaitParseXml(Callback<float> onProgress)
     {
         Parse();
@@ -49,6 +51,7 @@ public class XmlManager
         _doc.LoadXml(Resources.Load<TextAsset>("Config/GameData").text);
         UserLevelData = new UserLevelXml(Rows("UserLevel"));
         ExerciseData = new ExerciseXml(Rows("Exercise"));
+        TeachData = new TeachXml(Rows("TeachModule"));
     }
 
     /// <summary>The rows of one table: the elements with that name.</summary>

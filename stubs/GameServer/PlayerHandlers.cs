@@ -6,7 +6,7 @@ namespace GameServer
     /// <summary>Sign-in, pay status, the trial notice flag and the archive uploads.</summary>
     public static class PlayerHandlers
     {
-        /// <summary>Coins for the first upload of a lesson level (a replay earns none).</summary>
+        /// <summary>Coins for the first upload of a lesson level (a replay earns none); it also earns an experience point a topic.</summary>
         public const int TeachFirstPassCoins = 5;
 
         public static void Register(Server server)
@@ -37,9 +37,12 @@ namespace GameServer
                 if (levelId == "")
                     return Reply.Error(Reply.ParamError, "缺少 level_id");
                 if (!request.User.TeachArchives.ContainsKey(levelId))
+                {
                     request.User.GameInfo.CoinTotal += TeachFirstPassCoins;
+                    request.User.GameInfo.Exp += Math.Max(0, request.GetInt("topic_count"));
+                }
                 request.User.TeachArchives[levelId] = Fields(request);
-                return Reply.Ok(new { coin_total = request.User.GameInfo.CoinTotal });
+                return Reply.Ok(new { coin_total = request.User.GameInfo.CoinTotal, exp = request.User.GameInfo.Exp });
             });
 
             // exc_type, full_count_grade, is_random, circulation_count, timestamp; earns full_count_grade coins.
