@@ -125,8 +125,8 @@ public class FunnyTest : MonoBehaviour
     private void OnBtnLoading4Click()
     {
         UIIntent uiIntent = new UIIntent(EUITYPE.LoadingGame);
-        uiIntent.PutExtra("lessonName", "数数");
-        uiIntent.PutExtra("lessonID", "2");
+        uiIntent.PutExtra("name", "数数");
+        uiIntent.PutExtra("id", "2");
         UIManager.Instance.OpenUI(uiIntent);
     }
 

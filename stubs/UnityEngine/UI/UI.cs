@@ -173,7 +173,8 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Behaviour
+    /// <summary>A drag along the slider moves its value by the dragged part of its width.</summary>
+    public class Slider : Behaviour, EventSystems.IDragHandler
     {
         public class SliderEvent : UnityEvent<float>
         {
@@ -196,6 +197,8 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
+
+        public void OnDrag(EventSystems.PointerEventData eventData) => value += eventData.delta.x / ((RectTransform)transform).sizeDelta.x;
     }
 
     public class ScrollRect : Behaviour
