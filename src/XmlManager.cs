@@ -30,6 +30,8 @@ public class XmlManager
     public ExerciseXml ExerciseData { get; private set; }
     public MathWorld.MathWorldCityXml MathWorldCityData { get; private set; }
 
+    public TeachXml TeachData { get; private set; }
+
     public IEnumerator WaitParseXml(Callback<float> onProgress)
     {
         Parse();
@@ -51,6 +53,7 @@ public class XmlManager
         UserLevelData = new UserLevelXml(Rows("UserLevel"));
         ExerciseData = new ExerciseXml(Rows("Exercise"));
         MathWorldCityData = new MathWorld.MathWorldCityXml(Rows("MathWorldCity"));
+        TeachData = new TeachXml(Rows("TeachModule"));
     }
 
     /// <summary>The rows of one table: the elements with that name.</summary>

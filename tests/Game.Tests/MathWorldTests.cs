@@ -50,7 +50,7 @@ namespace Game.Tests
         static string Text(string path) => Find(path).GetComponent<Text>().text;
         static string Front() => Find(List + "Ring").GetComponentsInChildren<CityChooseItem>()
             .Single(c => Vector2.Distance(c.transform.position, Find(List + "Ring/P0").transform.position) < 1).name;
-        static void Opened(Play play, string screen) => Assert.True(Find("UIRoot/UI" + screen) != null || play.Output.Contains("no prefab UI/UI" + screen));
+        static void Opened(Play play, string screen) => Assert.NotNull(Find("UIRoot/UI" + screen));
 
         /// <summary>A finger drags the list's cell onto the target.</summary>
         static void Drag(Play play, string list, int cell, string target)
@@ -91,10 +91,11 @@ namespace Game.Tests
             Assert.Null(Find("UIRoot/UITipWindow"));
             play.Do("click " + List + "Ring/City2/_btn", "wait 0.2");
             Assert.Equal("等级不够哦，快去学习吧", Text("UIRoot/UITipWindow/_content"));
-            play.Do("click UIRoot/UITipWindow/_btnOk", "wait 0.2");
-            Opened(play, "TeachLevelChoose");
             play.Do("click UIRoot/UITipWindow/_btnClose", "drag " + List + " -1300 0", "wait 0.5");
             Assert.Equal("City1", Front());
+            play.Do("drag " + List + " -500 0", "wait 0.5", "click " + List + "Ring/City2/_btn", "wait 0.2", "click UIRoot/UITipWindow/_btnOk", "wait 0.2");
+            Opened(play, "TeachLevelChoose");
+            Assert.Null(Find("UIRoot/UIMathWorldCityList"));
         }
 
         [Fact]
