@@ -5,4 +5,6 @@ public enum EGAME_TYPE
 {
     Exercise,
     Lesson,
+    /// <summary>A developer's try of one game (EditorGameTest): it only plays, then quits.</summary>
+    Test,
 }

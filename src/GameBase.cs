@@ -29,6 +29,8 @@ public class GameBase : MonoBehaviour
     public void Begin(GameIntent intent)
     {
         _intent = intent;
+        // The placeholder stands for the game of every GameID, so it says which one it plays.
+        Debug.Log("Game " + intent.GameID + " begins: " + intent.Type + " " + intent.ID + ", level " + intent.LevelIndex + ", guide " + intent.NeedRookieGuide);
         _topicIndex = 1;
         _hp = _maxHP;
         _score = 0;
@@ -71,6 +73,10 @@ public class GameBase : MonoBehaviour
             {
                 LessonGameOver();
             }
+            else if (_intent.Type == EGAME_TYPE.Test)
+            {
+                GameController.Instance.Quit();
+            }
             else
             {
                 ExerciseGameOver(_hp > 0);
@@ -81,7 +87,7 @@ public class GameBase : MonoBehaviour
         BroadcastManager.Broadcast((ushort)UIEvent.ExerciseTopicSwitch, _topicIndex, _topicCount);
     }
 
-    /// <summary>The round is dropped and the picker comes back.</summary>
+    /// <summary>The round is dropped and the picker comes back (none after a developer's try).</summary>
     private void OnTryQuit()
     {
         if (_intent.Type == EGAME_TYPE.Lesson)
@@ -90,7 +96,10 @@ public class GameBase : MonoBehaviour
             return;
         }
         GameController.Instance.Quit();
-        UIManager.Instance.OpenUI(EUITYPE.ExerciseChoose);
+        if (_intent.Type == EGAME_TYPE.Exercise)
+        {
+            UIManager.Instance.OpenUI(EUITYPE.ExerciseChoose);
+        }
     }
 
     /// <summary>The lesson picker comes back with the window of the lesson chosen last.</summary>

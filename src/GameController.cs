@@ -32,14 +32,18 @@ public class GameController
     {
         DestroyGame();
         bool isLesson = intent.Type == EGAME_TYPE.Lesson;
+        bool isExercise = intent.Type == EGAME_TYPE.Exercise;
         UIManager.Instance.CloseUI(isLesson ? EUITYPE.TeachLevelChoose : EUITYPE.ExerciseChoose);
         UIManager.Instance.CloseUI(EUITYPE.LoadingGame);
-        UIManager.Instance.OpenUI(isLesson ? EUITYPE.GameCommon : EUITYPE.ExerciseGame);
+        UIManager.Instance.OpenUI(isExercise ? EUITYPE.ExerciseGame : EUITYPE.GameCommon);
         GameObject go = Object.Instantiate(Resources.Load<GameObject>(GAME_PREFAB));
         go.name = "Game";
         _game = go.GetComponent<GameBase>();
-        // A lesson's first entry is kept per level.
-        ProxyGame.Instance.SetEntered(intent.Type, isLesson ? ProxyGame.Instance.GetLevelInfo(intent.ID, intent.Index).LevelID : intent.ID);
+        // A lesson's first entry is kept per level; a developer's try is not kept.
+        if (intent.Type != EGAME_TYPE.Test)
+        {
+            ProxyGame.Instance.SetEntered(intent.Type, isLesson ? ProxyGame.Instance.GetLevelInfo(intent.ID, intent.Index).LevelID : intent.ID);
+        }
         _game.Begin(intent);
     }
 

@@ -18,6 +18,8 @@ public class XmlManager
             if (_instance == null)
             {
                 _instance = new XmlManager();
+                // Parsed at once, so scenes that never wait for it (FunnyTest) can read it too.
+                _instance.Parse();
             }
             return _instance;
         }
