@@ -29,13 +29,7 @@ namespace Game.Tests
             return play;
         }
 
-        static void Tap(Play play, int index)
-        {
-            foreach (Transform cell in Engine.Find(Choose + "/_scroller/_content").transform)
-                if (cell.gameObject.activeSelf && cell.GetComponent<ExerciseChooseScrollItem>().DataIndex == index)
-                    Inject.Click(cell.Find("_btn").gameObject);
-            play.Do("wait 0.2");
-        }
+        static void Tap(Play play, int index) => play.TapCell(Choose + "/_scroller", index);
 
         static void Answer(Play play, string answer, int times)
         {

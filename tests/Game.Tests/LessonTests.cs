@@ -30,13 +30,7 @@ namespace Game.Tests
             return play;
         }
 
-        static void Tap(Play play, int index)
-        {
-            foreach (Transform cell in Engine.Find(Choose + "/_scroller/_content").transform)
-                if (cell.gameObject.activeSelf && cell.GetComponent<UITeachScrollItem>().DataIndex == index)
-                    Inject.Click(cell.Find("_btn").gameObject);
-            play.Do("wait 0.2");
-        }
+        static void Tap(Play play, int index) => play.TapCell(Choose + "/_scroller", index);
 
         /// <summary>Opens the lesson of that cell (the list scrolled down to it); with a level, chooses it.</summary>
         static void OpenLesson(Play play, int cell, int level = -1)
