@@ -54,18 +54,22 @@ namespace Player
                     Console.Write(Inject.Dump(rest == "" ? null : Target(rest)));
                     return true;
                 case "click":
-                    if (!Inject.Click(Target(rest)))
+                    if (Reached(rest) && !Inject.Click(Target(rest)))
                         Console.WriteLine("Nothing to click at " + rest);
                     break;
                 case "down":
-                    Inject.Down(Target(rest));
+                    if (Reached(rest))
+                        Inject.Down(Target(rest));
                     break;
                 case "drag":
                 case "touch":
                 {
                     string[] a = rest.Split(' ');
                     float dx = float.Parse(a[a.Length - 2], CultureInfo.InvariantCulture), dy = float.Parse(a[a.Length - 1], CultureInfo.InvariantCulture);
-                    GameObject go = Target(string.Join(" ", a, 0, a.Length - 2));
+                    string path = string.Join(" ", a, 0, a.Length - 2);
+                    if (!Reached(path))
+                        return true;
+                    GameObject go = Target(path);
                     if (words[0] == "drag")
                         Inject.Drag(go, dx, dy);
                     else
@@ -97,6 +101,15 @@ namespace Player
             }
             Engine.Step();
             return true;
+        }
+
+        /// <summary>A pointer reaches the object only when nothing drawn above it takes the pointer there.</summary>
+        static bool Reached(string path)
+        {
+            GameObject blocker = Inject.Blocker(Target(path));
+            if (blocker != null)
+                Console.WriteLine("Blocked by " + Inject.PathOf(blocker));
+            return blocker == null;
         }
 
         static GameObject Target(string path)

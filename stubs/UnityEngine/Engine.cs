@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -169,21 +170,30 @@ namespace UnityStandIn
 
         public static IReadOnlyList<GameObject> Roots => s_Roots;
 
-        /// <summary>Finds an object by its path from a root, as Transform.Find takes it.</summary>
+        /// <summary>
+        /// Finds an object by its path from a root, as Transform.Find takes it; a segment NAME#N is the
+        /// N-th active object named NAME there, counted from 1 as Inject.Dump numbers them.
+        /// </summary>
         public static GameObject Find(string path)
         {
-            string[] parts = path.Trim('/').Split('/', 2);
-            foreach (GameObject root in s_Roots)
+            string[] parts = path.Trim('/').Split('/');
+            foreach (GameObject root in Named(s_Roots, parts[0]))
             {
-                if (root.name != parts[0])
-                    continue;
-                if (parts.Length == 1)
-                    return root;
-                Transform t = root.transform.Find(parts[1]);
-                if (t != null)
-                    return t.gameObject;
+                GameObject go = root;
+                for (int i = 1; go != null && i < parts.Length; i++)
+                    go = Named(go.transform.m_Children.Select(t => t.gameObject), parts[i]).FirstOrDefault();
+                if (go != null)
+                    return go;
             }
             return null;
+        }
+
+        static IEnumerable<GameObject> Named(IEnumerable<GameObject> objects, string segment)
+        {
+            int hash = segment.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(segment.Substring(hash + 1), out int n))
+                return objects.Where(g => g.m_ActiveSelf && g.name == segment.Substring(0, hash)).Skip(n - 1).Take(1);
+            return objects.Where(g => g.name == segment);
         }
 
         // ---- activation and messages ----

@@ -21,26 +21,14 @@ namespace UnityStandIn
             Screen.height = height;
         }
 
-        /// <summary>A click reaches the object's active, enabled Buttons (and flips a Toggle).</summary>
+        /// <summary>A click reaches the nearest active, enabled Button or Toggle at or above the object.</summary>
         public static bool Click(GameObject go)
         {
-            if (!go.activeInHierarchy)
-                return false;
             Input.mousePosition = go.transform.position;
+            PointerEventData data = new PointerEventData { position = go.transform.position };
             bool any = false;
-            foreach (Component c in go.m_Components.ToArray())
-            {
-                if (c is Button b && b.enabled)
-                {
-                    any = true;
-                    b.onClick.Invoke();
-                }
-                else if (c is Toggle t && t.enabled)
-                {
-                    any = true;
-                    t.isOn = !t.isOn;
-                }
-            }
+            foreach (IPointerClickHandler h in Handlers<IPointerClickHandler>(go))
+                any = Call(() => h.OnPointerClick(data));
             return any;
         }
 
@@ -132,8 +120,76 @@ namespace UnityStandIn
             return false;
         }
 
-        static IEnumerable<T> Handlers<T>(GameObject go) =>
-            go.activeInHierarchy ? go.m_Components.ToArray().OfType<T>().Where(h => !(h is Behaviour b) || b.enabled) : Enumerable.Empty<T>();
+        /// <summary>The handlers of the nearest active object at or above the target that has one, as Unity's event system sends a pointer event.</summary>
+        static T[] Handlers<T>(GameObject target)
+        {
+            for (Transform t = target.activeInHierarchy ? target.transform : null; t != null; t = t.m_Parent)
+            {
+                T[] found = t.gameObject.m_Components.ToArray().OfType<T>().Where(h => !(h is Behaviour b) || b.enabled).ToArray();
+                if (found.Length > 0)
+                    return found;
+            }
+            return new T[0];
+        }
+
+        /// <summary>
+        /// What takes the pointer at the object's place above it, as Unity's raycaster finds it: the
+        /// topmost raycast-target image drawn later than the object and outside it; null when nothing
+        /// covers the object. The screens (the root that holds the UI camera) are drawn over the game's
+        /// other objects, and the scene's own root, which the Player starts, over the screens.
+        /// </summary>
+        public static GameObject Blocker(GameObject target)
+        {
+            Vector2 at = target.transform.position;
+            GameObject blocker = null;
+            bool past = false;
+            GameObject scene = Engine.s_Roots[0];
+            foreach (GameObject go in Drawn(Engine.s_Roots.OrderBy(r => r == scene ? 2 : r.GetComponent<Camera>() != null ? 1 : 0)))
+            {
+                if (go == target)
+                    past = true;
+                else if (past && !Within(go, target) && go.GetComponent<Image>() is Image image && image.enabled && image.raycastTarget && RectTransformUtility.RectangleContainsScreenPoint((RectTransform)go.transform, at))
+                    blocker = go;
+            }
+            return blocker;
+        }
+
+        static IEnumerable<GameObject> Drawn(IEnumerable<GameObject> objects)
+        {
+            foreach (GameObject go in objects.ToArray())
+            {
+                if (!go.activeInHierarchy)
+                    continue;
+                yield return go;
+                foreach (GameObject child in Drawn(go.transform.m_Children.Select(t => t.gameObject)))
+                    yield return child;
+            }
+        }
+
+        static bool Within(GameObject go, GameObject ancestor)
+        {
+            for (Transform t = go.transform; t != null; t = t.m_Parent)
+                if (t.gameObject == ancestor)
+                    return true;
+            return false;
+        }
+
+        /// <summary>The object's path from its root, each name numbered as Dump numbers it.</summary>
+        public static string PathOf(GameObject go)
+        {
+            string path = Segment(go);
+            for (Transform t = go.transform.m_Parent; t != null; t = t.m_Parent)
+                path = Segment(t.gameObject) + "/" + path;
+            return path;
+        }
+
+        /// <summary>The object's name, with #N after it when more than one active sibling has that name.</summary>
+        static string Segment(GameObject go)
+        {
+            IEnumerable<GameObject> siblings = go.transform.m_Parent == null ? Engine.s_Roots : go.transform.m_Parent.m_Children.Select(t => t.gameObject);
+            List<GameObject> same = siblings.Where(g => g.m_ActiveSelf && g.name == go.name).ToList();
+            return same.Count > 1 ? go.name + "#" + (same.IndexOf(go) + 1) : go.name;
+        }
 
         static bool Call(Action a)
         {
@@ -168,7 +224,7 @@ namespace UnityStandIn
         {
             if (!go.m_ActiveSelf)
                 return;
-            sb.Append(' ', depth * 2).Append(go.name);
+            sb.Append(' ', depth * 2).Append(Segment(go));
             Transform t = go.transform;
             if (t.m_LocalPosition != Vector3.zero)
                 sb.Append(" pos=").Append(t.m_LocalPosition);

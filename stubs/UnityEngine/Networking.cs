@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Networking): UnityWebRequest.Get over HTTP or a file
 // path, and Post of a form over HTTP. The request runs in the background; the player loop waits
-// for it before the next frame.
+// for it before the next frame. With no network, an HTTP request ends with a network error.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,10 +44,13 @@ namespace UnityEngine.Networking
         {
             UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation();
             Engine.s_Operations.Add(op);
+            bool offline = Application.internetReachability == NetworkReachability.NotReachable && m_Url.StartsWith("http");
             Task.Run(async () =>
             {
                 try
                 {
+                    if (offline)
+                        throw new HttpRequestException("No network");
                     if (m_Form != null)
                     {
                         HttpResponseMessage response = await s_Client.PostAsync(m_Url, new FormUrlEncodedContent(m_Form));

@@ -66,6 +66,11 @@ namespace UnityEngine.EventSystems
         public Vector2 delta { get; set; }
     }
 
+    public interface IPointerClickHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
+    }
+
     public interface IPointerDownHandler
     {
         void OnPointerDown(PointerEventData eventData);
@@ -87,6 +92,14 @@ namespace UnityEngine.UI
     public class Image : Behaviour
     {
         [SerializeField] Sprite m_Sprite;
+        [SerializeField] bool m_RaycastTarget;
+
+        /// <summary>Whether the image takes the pointer where it lies. The layouts give no real geometry, so only an image whose layout says so does.</summary>
+        public bool raycastTarget
+        {
+            get { return m_RaycastTarget; }
+            set { m_RaycastTarget = value; }
+        }
 
         public Sprite sprite
         {
@@ -140,7 +153,7 @@ namespace UnityEngine.UI
     }
 
     /// <summary>A click (injected by the Player) reaches onClick while the button is active and enabled.</summary>
-    public class Button : Behaviour
+    public class Button : Behaviour, EventSystems.IPointerClickHandler
     {
         public class ButtonClickedEvent : UnityEvent
         {
@@ -149,11 +162,15 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
 
         public Image image => GetComponent<Image>();
+
+        public void OnPointerClick(EventSystems.PointerEventData eventData) => onClick.Invoke();
     }
 
-    public class Toggle : Behaviour
+    public class Toggle : Behaviour, EventSystems.IPointerClickHandler
     {
         [SerializeField] bool m_IsOn;
+
+        public void OnPointerClick(EventSystems.PointerEventData eventData) => isOn = !isOn;
 
         public bool isOn
         {
