@@ -24,12 +24,16 @@ namespace Game.Tests
             if (guideSeen)
                 PlayerPrefs.SetInt(UIExerciseChoose.SAVEKEY_GUIDE_SHOWED, 1);
             if (signIn)
+            {
                 LoginManager.Instance.OpenLoginPage();
+                play.Do("wait 0.1", "click UIRoot/UIExperienceActivate/_btnClose");
+            }
             play.Do("click UIRoot/UIMainMenu/_btnExercise", "wait 0.1");
             return play;
         }
 
-        static void Tap(Play play, int index) => play.TapCell(Choose + "/_scroller", index);
+        /// <summary>Taps the picker's cell by the number that dump shows after its name.</summary>
+        static void Tap(Play play, int cell) => play.Do("click " + Choose + "/_scroller/_content/_cellTemplate(Clone)#" + cell + "/_btn", "wait 0.2");
 
         static void Answer(Play play, string answer, int times)
         {
@@ -44,6 +48,7 @@ namespace Game.Tests
             using Play play = Open(signIn: false, guideSeen: false);
             Assert.Equal(new[] { "UI_ExerciseImg_1", "UI_ExerciseImg_2", "UI_ExerciseImg_3", "_imgComingSoon" },
                 Regex.Matches(play.Dump(Choose + "/_scroller"), @"_img \[Image (\w+)\]").Select(m => m.Groups[1].Value));
+            Assert.Contains("  _cellTemplate(Clone)#4 ", play.Dump(Choose + "/_scroller"));
             Assert.True(Engine.Find(Choose + "/MaskObj").activeSelf);
             Assert.Contains("Audio: play sound AudioClip", play.Output);
             play.Do("wait 2.4");
@@ -59,24 +64,24 @@ namespace Game.Tests
         {
             using Play play = Open(signIn: false);
             play.Do("net none");
-            Tap(play, 0);
+            Tap(play, 1);
             Assert.Contains("Toast: 网络连接失败，请检查网络设置", play.Output);
             play.Do("net wifi");
-            Tap(play, 0);
+            Tap(play, 1);
             Assert.Equal("登录提示", Text("UIRoot/UITipWindow/_title"));
-            play.Do("click UIRoot/UITipWindow/_btnOk", "wait 0.2");
+            play.Do("click UIRoot/UITipWindow/_btnOk", "wait 0.2", "click UIRoot/UIExperienceActivate/_btnClose");
             Assert.True(ProxyPlayer.Instance.IsLogin);
             Assert.Null(Engine.Find("UIRoot/UITipWindow"));
 
-            Tap(play, 2);
+            Tap(play, 3);
             Assert.Contains("Toast: 正在努力开发中~", play.Output);
-            Tap(play, 1);
+            Tap(play, 2);
             Assert.Equal(1, Count(play, "GameServer: pay_status -> 0"));
             Assert.Equal("升级会员，解锁全部挑战练习", Text("UIRoot/UIUpgradeDialog/_txtContent"));
             play.Do("click UIRoot/UIUpgradeDialog/_btnClose", "wait 0.1");
             Assert.Null(Engine.Find("Game"));
 
-            Tap(play, 0);
+            Tap(play, 1);
             Assert.NotNull(Engine.Find("Game"));
             Assert.Null(Engine.Find(Choose));
             Assert.Null(Engine.Find("UIRoot/UILoadingSimple"));
@@ -88,7 +93,7 @@ namespace Game.Tests
             using Play play = Open();
             ProxyGame.Instance.SaveExerciseScore("1", 10);
             BroadcastManager.Broadcast((ushort)UIEvent.ExerciseListRefrash);
-            Tap(play, 0);
+            Tap(play, 1);
             Text score = Engine.Find(InGame + "/_txtScore").GetComponent<Text>();
 
             Answer(play, "Wrong", 1);
@@ -119,7 +124,7 @@ namespace Game.Tests
         {
             using Play play = Open();
             play.Server.SetPaid("10001", true);
-            Tap(play, 1);
+            Tap(play, 2);
             Answer(play, "Right", 5);
             Assert.Equal(("50", "0", "5", "120"), (Text(Over + "/_winAnima/Score"), Text(Over + "/_winAnima/HistoryScore"),
                 Text(Over + "/_winAnima/AddCoin"), Text(Over + "/_coinDisplayer/_txtCoin")));
@@ -136,7 +141,7 @@ namespace Game.Tests
             Assert.NotNull(Engine.Find(Choose));
 
             play.Do("click UIRoot/UIUpgradeDialog/_btnClose");
-            Tap(play, 0);
+            Tap(play, 1);
             Answer(play, "Wrong", 3);
             Assert.Equal(("0", "0"), (Text(Over + "/_loseAnima/Score"), Text(Over + "/_loseAnima/HistoryScore")));
             Assert.False(Engine.Find(Over + "/_winAnima").activeSelf);
@@ -169,8 +174,8 @@ namespace Game.Tests
         {
             using Play play = Open();
             play.Server.Stop();
-            Tap(play, 0);
             Tap(play, 1);
+            Tap(play, 2);
             Assert.Equal(2, Count(play, "Toast: 网络连接失败"));
             Assert.Null(Engine.Find("Game"));
             Assert.Null(Engine.Find("UIRoot/UIUpgradeDialog"));
@@ -180,9 +185,9 @@ namespace Game.Tests
         public void ComingSoonCell_TakesNoTap_AndThePickerStaysUsable()
         {
             using Play play = Open();
-            Tap(play, 3);
+            Tap(play, 4);
             Assert.DoesNotContain("exercise_game_enter", play.Output);
-            Tap(play, 2);
+            Tap(play, 3);
             Assert.Contains("Toast: 正在努力开发中~", play.Output);
         }
 
@@ -193,7 +198,7 @@ namespace Game.Tests
             using (Play play = Open())
             {
                 Assert.True(ProxyGame.Instance.IsFirstEnter(EGAME_TYPE.Exercise, "1"));
-                Tap(play, 0);
+                Tap(play, 1);
                 Assert.False(ProxyGame.Instance.IsFirstEnter(EGAME_TYPE.Exercise, "1"));
                 Assert.True(ProxyGame.Instance.IsFirstEnter(EGAME_TYPE.Exercise, "2"));
                 data = play.Quit();

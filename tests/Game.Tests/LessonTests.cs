@@ -24,13 +24,17 @@ namespace Game.Tests
             if (guideSeen)
                 PlayerPrefs.SetInt(UITeachLevelChoose.SAVEKEY_GUIDE_SHOWED, 1);
             if (signIn)
+            {
                 LoginManager.Instance.OpenLoginPage();
+                play.Do("wait 0.1", "click UIRoot/UIExperienceActivate/_btnClose");
+            }
             typeof(UITeachLevelChoose).GetField("IS_FIRST_ENTER", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, firstEntry);
             play.Do("click UIRoot/UIMainMenu/_btnLesson", "wait 0.1");
             return play;
         }
 
-        static void Tap(Play play, int index) => play.TapCell(Choose + "/_scroller", index);
+        /// <summary>Taps the picker's cell by the number that dump shows after its name.</summary>
+        static void Tap(Play play, int cell) => play.Do("click " + Choose + "/_scroller/_content/_cellTemplate(Clone)#" + cell + "/_btn", "wait 0.2");
 
         /// <summary>Opens the lesson of that cell (the list scrolled down to it); with a level, chooses it.</summary>
         static void OpenLesson(Play play, int cell, int level = -1)
@@ -80,11 +84,13 @@ namespace Game.Tests
             using Play play = Open(signIn: true, firstEntry: true);
             YScroller scroller = Engine.Find(Choose + "/_scroller").GetComponent<YScroller>();
             Assert.Equal(16, scroller.TopCell().DataIndex);
-            Tap(play, 8);
+            play.Do("wait 1.2");
+            Tap(play, 13);
+            Assert.Equal("家长必看视频", Text(Choose + "/_scroller/_content/_cellTemplate(Clone)#13/_txtName"));
             Assert.Null(Engine.Find("UIRoot/UIParentLock"));
-            play.Do("wait 1.6");
+            play.Do("wait 0.5");
             Assert.Equal(0, scroller.TopCell().DataIndex);
-            OpenLesson(play, 18, 0);
+            OpenLesson(play, 14, 0);
             play.Do("click UIRoot/UIUpgradeDialog/_btnClose", "click " + Choose + "/_btnBack", "wait 0.1", "click UIRoot/UIMainMenu/_btnLesson", "wait 0.1");
             Assert.Equal(12, Engine.Find(Choose + "/_scroller").GetComponent<YScroller>().TopCell().DataIndex);
         }
@@ -96,14 +102,14 @@ namespace Game.Tests
             play.Server.State.FindUser("10001").RestPlayTimes = 0;
             LoginManager.Instance.OpenLoginPage();
             play.Do("wait 0.1");
-            Tap(play, 5);
+            Tap(play, 6);
             Assert.Equal("你已经完成今天的学习了\n明天再来吧", Text("UIRoot/UITipWindow/_content"));
             Assert.Null(Engine.Find("Game"));
             play.Do("click UIRoot/UITipWindow/_btnOk");
             play.Server.State.FindUser("10001").RestPlayTimes = 1;
             LoginManager.Instance.OpenLoginPage();
             play.Do("wait 0.1");
-            Tap(play, 5);
+            Tap(play, 6);
             Assert.Null(Engine.Find(Choose));
             Assert.Null(Engine.Find("UIRoot/UILoadingGame"));
             Assert.False(ProxyGame.Instance.IsFirstEnter(EGAME_TYPE.Lesson, "1012"));
@@ -118,7 +124,7 @@ namespace Game.Tests
         public void LessonWindow_ListsTheLevels_AChosenLevelEndsWithTheGainsFlyingIn_AndThePickerReturnsWithTheWindow()
         {
             using Play play = Open(signIn: true);
-            OpenLesson(play, 16);
+            OpenLesson(play, 9);
             Assert.Equal(new[] { "数一数 视频", "数一数 第1关", "数一数 第2关" }, Enumerable.Range(0, 3).Select(i => Text(Win + "/_btnLevels" + i + "/Text")));
             Assert.False(Engine.Find(Win + "/_btnLevels3").activeSelf);
             play.Do("click " + Win + "/_btnLevels1", "wait 0.2");
@@ -139,7 +145,7 @@ namespace Game.Tests
         public void PaidLevel_OpensTheUpgradeDialogUntilBought_ThenAVideoWithoutUrlToastsAndReturns()
         {
             using Play play = Open(signIn: true);
-            OpenLesson(play, 17, 0);
+            OpenLesson(play, 10, 0);
             Assert.Equal("升级会员，解锁全部挑战练习", Text("UIRoot/UIUpgradeDialog/_txtContent"));
             play.Do("click UIRoot/UIUpgradeDialog/_btnClose");
             play.Server.SetPaid("10001", true);
@@ -154,7 +160,7 @@ namespace Game.Tests
         public void Video_PlaysPausesAndSeeks_ShowsMinutesAndSeconds_ItsBarShowsOnATapAndHidesAfter5s()
         {
             using Play play = Open();
-            Tap(play, 4);
+            Tap(play, 5);
             Assert.Null(Engine.Find(Choose));
             Assert.Null(Engine.Find("UIRoot/UILoadingSimple"));
             Assert.Contains("Video (stand-in): play at 0.0", play.Output);
@@ -174,7 +180,7 @@ namespace Game.Tests
         public void Video_NoNetworkPausesItWithARetryTip_AMobileNetworkAsksOnce()
         {
             using Play play = Open();
-            Tap(play, 4);
+            Tap(play, 5);
             VideoController video = Engine.Find(Video + "/_videoController").GetComponent<VideoController>();
             play.Do("net none", "wait 0.1");
             Assert.Equal("网络连接不通畅\r\n请检查网络", Text("UIRoot/UITipWindow/_content"));
@@ -197,8 +203,11 @@ namespace Game.Tests
             for (int round = 0; round < 3; round++)
             {
                 if (round == 2)
+                {
                     LoginManager.Instance.OpenLoginPage();
-                Tap(play, 4);
+                    play.Do("wait 0.1", "click UIRoot/UIExperienceActivate/_btnClose");
+                }
+                Tap(play, 5);
                 play.Do("click " + Video + "/_btnShowBar", "drag " + Video + "/_progressBar/Position 790 0", "wait 1");
                 Assert.NotNull(Engine.Find(Over));
                 coins[round] = ProxyPlayer.Instance.CurrentUserInfo.GameInfo.CoinTotal;
@@ -218,10 +227,10 @@ namespace Game.Tests
         public void ParentVideoCell_AWrongAnswerLeavesThePickerUsable_TheRightOneOpensSettingOnTab5WhichReturns()
         {
             using Play play = Open();
-            Tap(play, 8);
+            Tap(play, 9);
             play.Do("type UIRoot/UIParentLock/_inputAnswer 1", "click UIRoot/UIParentLock/_btnOk", "wait 0.1");
             Assert.Null(Engine.Find("UIRoot/UIParentLock"));
-            Tap(play, 8);
+            Tap(play, 9);
             string[] question = Text("UIRoot/UIParentLock/_txtQuestion").Split(' ');
             play.Do("type UIRoot/UIParentLock/_inputAnswer " + int.Parse(question[0]) * int.Parse(question[2]), "click UIRoot/UIParentLock/_btnOk", "wait 0.1");
             Assert.Null(Engine.Find(Choose));

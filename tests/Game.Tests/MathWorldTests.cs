@@ -203,6 +203,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Diy_APlacedOrnamentPressedOnThePlotIsLiftedToAnotherSlot()
+        {
+            using Play play = OpenLand("1", City1(dressed: true));
+            play.Do("click " + Diy + "_tagParent/DecorateTag/Btn");
+            Drag(play, "Decorate", 0, "_decorateConstituency0");
+            play.Do("touch " + Diy + "_dressPanel/_decorateImg0 100 0", "wait 0.2");
+            Assert.False(Shown(Diy + "_dressPanel/_decorateImg0"));
+            Assert.True(Shown(Diy + "_dressPanel/_decorateImg1"));
+        }
+
+        [Fact]
         public void Diy_WithoutAHouseOnlyPrompts_TooFewCoinsShowsTheTipAndItsExerciseShortcut()
         {
             using Play play = OpenLand("2", City1());

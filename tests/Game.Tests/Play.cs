@@ -56,15 +56,6 @@ namespace Game.Tests
             return this;
         }
 
-        /// <summary>Clicks the button of the shown cell of a scroller that holds the data index.</summary>
-        public void TapCell(string scroller, int index)
-        {
-            foreach (UnityEngine.Transform cell in UnityStandIn.Engine.Find(scroller + "/_content").transform)
-                if (cell.gameObject.activeSelf && cell.GetComponent<YScrollerCellView>().DataIndex == index)
-                    UnityStandIn.Inject.Click(cell.Find("_btn").gameObject);
-            Do("wait 0.2");
-        }
-
         public string Dump(string path = "")
         {
             int start = m_Out.GetStringBuilder().Length;

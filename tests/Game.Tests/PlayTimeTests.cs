@@ -155,12 +155,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Night_LockOpensOutside6To22()
+        public void Night_LockOpensOutside6To22_AndCoversTheMenuUntilPassed()
         {
             using (Play night = new Play("GameManager", server: true, hour: 23))
             {
-                night.Do("wait 1");
+                night.Do("wait 1", "click UIRoot/UIMainMenu/_btnLesson");
                 Assert.Contains("休息时间", Text(Lock + "/_txtTip"));
+                Assert.Contains("Blocked by " + Lock, night.Output);
+                Assert.False(Open("UITeachLevelChoose"));
+                Pass(night);
+                night.Do("click UIRoot/UIMainMenu/_btnLesson");
+                Assert.True(Open("UITeachLevelChoose"));
             }
             using Play play = new Play("GameManager", server: true, hour: 12);
             play.Do("wait 1");

@@ -33,7 +33,7 @@ namespace Game.Tests
 
         static Play OnBoard() => Menu().Do("click UIRoot/UIMainMenu/_btnTask", "wait 0.5");
 
-        static void Click(Play play, Transform t) => Assert.True(Inject.Click(t.gameObject));
+        static void Claim(Play play, int task) => play.Do("click " + Board + "_taskContent/_taskParent/_taskItemPrefab(Clone)#" + task + "/_btn");
 
         [Fact]
         public void FirstVisit_TheGuidePlaysItsStepsThenTheBoardLoadsAndWelcomesOnce()
@@ -80,7 +80,7 @@ namespace Game.Tests
         public void ClaimOne_ShowsTheCoinsGainedFor2sThenTheNewTotal()
         {
             using Play play = OnBoard();
-            Click(play, Item(1).Find("_btn"));
+            Claim(play, 2);
             play.Do("wait 1.9");
             Assert.Equal("X10", Text(Board + "_coinAwardPanel/Txt"));
             Assert.Equal("120", Text(Board + "_coinDisplayer/_txtCoin"));
@@ -112,7 +112,7 @@ namespace Game.Tests
         {
             using Play play = OnBoard();
             ProxyPlayer.Instance.CurrentUserInfo.GameInfo.CoinTotal = 500;
-            Click(play, Item(1).Find("_btn"));
+            Claim(play, 2);
             play.Do("wait 0.5");
             Assert.Equal("X0", Text(Board + "_coinAwardPanel/Txt"));
             play.Do("wait 2");
@@ -124,12 +124,12 @@ namespace Game.Tests
         {
             using Play play = OnBoard();
             play.Server.State.FindUser("10001").Tasks[1].TaskState = 2;
-            Click(play, Item(1).Find("_btn"));
+            Claim(play, 2);
             play.Do("wait 0.5");
             Assert.Contains("Toast: 该任务没有可领取的奖励", play.Output);
             Assert.False(Shown(Board + "_coinAwardPanel"));
             // Input is back, and the failed claim's listener is gone: one claim, one panel.
-            Click(play, Item(2).Find("_btn"));
+            Claim(play, 3);
             play.Do("wait 0.5");
             Assert.Equal("X15", Text(Board + "_coinAwardPanel/Txt"));
             play.Do("wait 2");
@@ -137,14 +137,11 @@ namespace Game.Tests
             BroadcastManager.Broadcast((ushort)TaskMsgId.GetTaskDone, stray);
             Assert.False(Shown(Board + "_coinAwardPanel"));
 
-            // No reply to the task list shows the failure content; refresh loads it again.
-            int port = play.Server.Port;
-            play.Server.Stop();
-            play.Do("click " + Board + "_returnBtn", "wait 0.5", "click UIRoot/UIMainMenu/_btnTask", "wait 0.5");
+            // With no network the task list fails and shows the failure content; refresh loads it again.
+            play.Do("net none", "click " + Board + "_returnBtn", "wait 0.5", "click UIRoot/UIMainMenu/_btnTask", "wait 0.5");
             Assert.True(Shown(Board + "_getTaskFailContent"));
             Assert.Contains("Toast: 网络连接失败，请检查网络", play.Output);
-            play.Server.Start(port);
-            play.Do("click " + Board + "_getTaskFailContent/_refreshTaskBtn", "wait 0.5");
+            play.Do("net wifi", "click " + Board + "_getTaskFailContent/_refreshTaskBtn", "wait 0.5");
             Assert.False(Shown(Board + "_getTaskFailContent"));
             Assert.Equal("已领取", Item(2).Find("_stateTxt").GetComponent<Text>().text);
         }
@@ -189,7 +186,7 @@ namespace Game.Tests
             play.Do("click " + Board + "_headBtn", "wait 0.5", "click UIRoot/UIHeadDress/_okBtn", "wait 0.5");
             Assert.DoesNotContain("update_head_dress", play.Output);
             Transform cells = Engine.Find("UIRoot/UIHeadDress/_headDressView/_content").transform;
-            Click(play, cells.GetChild(1).Find("_btn"));
+            play.Do("click UIRoot/UIHeadDress/_headDressView/_content/_cellTemplate(Clone)#2/_btn");
             Assert.True(cells.GetChild(1).Find("_selectedObj").gameObject.activeSelf);
             play.Do("click UIRoot/UIHeadDress/_okBtn", "wait 0.5");
             Assert.Equal("3", play.Server.State.FindUser("10001").GameInfo.HeadDress);
