@@ -1,3 +1,4 @@
+// Stand-in for the game's server: the protocol's encoding.
 using System;
 using System.IO;
 using System.Security.Cryptography;

@@ -1,3 +1,4 @@
+// Stand-in for the game's server: a user's game progress.
 using System.Collections.Generic;
 
 namespace GameServer

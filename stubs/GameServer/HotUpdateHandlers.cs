@@ -1,3 +1,4 @@
+// Stand-in for the game's server: the hot-update manifest and files.
 using System;
 using System.Collections.Generic;
 using System.IO;

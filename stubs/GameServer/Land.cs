@@ -1,3 +1,4 @@
+// Stand-in for the game's server: a dressed land of the math world.
 using System.Collections.Generic;
 
 namespace GameServer

@@ -1,3 +1,4 @@
+// Stand-in for the game's server: the player's requests.
 using System;
 using System.Collections.Generic;
 

@@ -1,3 +1,4 @@
+// Stand-in for the game's server: a command's reply.
 namespace GameServer
 {
     /// <summary>A reply {"code","msg","data"}. The codes are the client's EERRORCODE values.</summary>

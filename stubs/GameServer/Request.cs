@@ -1,3 +1,4 @@
+// Stand-in for the game's server: a posted command.
 using System.Collections.Generic;
 
 namespace GameServer

@@ -1,3 +1,4 @@
+// Stand-in for the game's server: the state it keeps.
 using System.Collections.Generic;
 
 namespace GameServer

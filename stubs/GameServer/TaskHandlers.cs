@@ -1,3 +1,4 @@
+// Stand-in for the game's server: the task board's requests.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

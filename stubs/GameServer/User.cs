@@ -1,3 +1,4 @@
+// Stand-in for the game's server: an account.
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
 

@@ -1,3 +1,4 @@
+// Stand-in for the game's server: a task of a user's board.
 namespace GameServer
 {
     /// <summary>One task of a user's board. TaskType and TaskState are the client's enum values.</summary>
