@@ -21,7 +21,6 @@ namespace DG.Tweening
 
     public enum LoopType
     {
-        Restart,
         Yoyo
     }
 
@@ -34,7 +33,6 @@ namespace DG.Tweening
         internal float m_Duration;
         internal Ease m_Ease = Ease.OutQuad;
         internal int m_Loops = 1;
-        internal LoopType m_LoopType = LoopType.Restart;
         internal TweenCallback m_OnComplete;
         internal bool m_Killed;
         float m_Elapsed;
@@ -95,7 +93,7 @@ namespace DG.Tweening
                 loop = m_Duration <= 0 ? 0 : (int)(m_Elapsed / m_Duration);
                 inLoop = m_Duration <= 0 ? 1f : (m_Elapsed - loop * m_Duration) / m_Duration;
             }
-            if (m_LoopType == LoopType.Yoyo && loop % 2 == 1)
+            if (loop % 2 == 1)
                 inLoop = 1f - inLoop;
             Apply(Evaluate(m_Ease, inLoop));
             if (done)
@@ -225,7 +223,6 @@ namespace DG.Tweening
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
         {
             t.m_Loops = loops;
-            t.m_LoopType = loopType;
             return t;
         }
 

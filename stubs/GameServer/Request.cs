@@ -6,13 +6,11 @@ namespace GameServer
     /// <summary>One posted command: its form fields and, once the pauth is checked, its user.</summary>
     public class Request
     {
-        public string Command { get; }
         public Dictionary<string, string> Form { get; }
         public User User { get; set; }
 
-        public Request(string command, Dictionary<string, string> form)
+        public Request(Dictionary<string, string> form)
         {
-            Command = command;
             Form = form;
         }
 

@@ -106,7 +106,7 @@ namespace GameServer
         {
             if (!_handlers.TryGetValue(command, out var handler))
                 return Reply.Error(Reply.ParamError, "未知请求: " + command);
-            Request request = new Request(command, form);
+            Request request = new Request(form);
             lock (State)
             {
                 if (handler.needUser)

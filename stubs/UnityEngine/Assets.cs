@@ -104,17 +104,14 @@ namespace UnityEngine
         public AnimationClip clip { get; internal set; }
     }
 
-    /// <summary>Keeps its parameters; its current clip lasts clipLength seconds (1 unless a layout says otherwise).</summary>
+    /// <summary>Its parameters change nothing; its current clip lasts clipLength seconds (1 unless a layout says otherwise).</summary>
     public class Animator : Behaviour
     {
         [SerializeField] float clipLength = 1f;
-        readonly System.Collections.Generic.Dictionary<string, bool> m_Bools = new System.Collections.Generic.Dictionary<string, bool>();
 
-        public void SetBool(string name, bool value) => m_Bools[name ?? ""] = value;
+        public void SetBool(string name, bool value) { }
 
-        public void SetTrigger(string name) => m_Bools[name ?? ""] = true;
-
-        internal bool GetBool(string name) => m_Bools.TryGetValue(name, out bool v) && v;
+        public void SetTrigger(string name) { }
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>
             new[] { new AnimatorClipInfo { clip = new AnimationClip { name = name, length = clipLength } } };

@@ -167,8 +167,6 @@ namespace UnityStandIn
             return go;
         }
 
-        public static IReadOnlyList<GameObject> Roots => s_Roots;
-
         /// <summary>Finds an object by its path from a root, as Transform.Find takes it.</summary>
         public static GameObject Find(string path)
         {
