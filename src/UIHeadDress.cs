@@ -35,14 +35,7 @@ public class UIHeadDress : UIBase
 
     public override void OnBackPressed()
     {
-        if (!_handelAble)
-        {
-            return;
-        }
-        _handelAble = false;
-        UIIntent intent = new UIIntent(EUITYPE.Task);
-        intent.LoadDoneCallback = ui => UIManager.Instance.CloseUI(this);
-        UIManager.Instance.OpenUI(intent);
+        BackTo(EUITYPE.Task);
     }
 
     private void OnOkClick()

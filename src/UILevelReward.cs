@@ -41,14 +41,7 @@ public class UILevelReward : UIBase
 
     public override void OnBackPressed()
     {
-        if (!_handelAble)
-        {
-            return;
-        }
-        _handelAble = false;
-        UIIntent intent = new UIIntent(EUITYPE.Task);
-        intent.LoadDoneCallback = ui => UIManager.Instance.CloseUI(this);
-        UIManager.Instance.OpenUI(intent);
+        BackTo(EUITYPE.Task);
     }
 
     private AwardState GetState(UserLevelData data)

@@ -11,7 +11,6 @@ public class VideoController : MonoBehaviour
 {
     private Callback _onPrepared;
     private Callback _onFinished;
-    private bool _autoPlay;
 
     public float Time { get; private set; }
     public float Duration { get; private set; }
@@ -28,13 +27,12 @@ public class VideoController : MonoBehaviour
     }
 
     /// <summary>
-    /// A clip that cannot be fetched or read is never prepared. isStream is the device player's;
-    /// the stand-in fetches the file either way.
+    /// A clip that cannot be fetched or read is never prepared. The stand-in fetches the file
+    /// whatever isStream says and plays only on Play (its one caller passes autoPlay false).
     /// </summary>
     public void Prepare(string url, bool autoPlay, bool isStream)
     {
         Debug.Log("Video (stand-in): prepare " + url);
-        _autoPlay = autoPlay;
         StartCoroutine(IE_Prepare(url));
     }
 
@@ -91,10 +89,6 @@ public class VideoController : MonoBehaviour
         {
             Debug.LogError("Video (stand-in): no clip at " + url);
             yield break;
-        }
-        if (_autoPlay)
-        {
-            Play();
         }
         if (_onPrepared != null)
         {

@@ -46,5 +46,18 @@ namespace UnityFramework
         {
             GetIntentHandle(intent);
         }
+
+        /// <summary>Opens the given screen once; this one closes when that one has loaded.</summary>
+        protected void BackTo(EUITYPE type)
+        {
+            if (!_handelAble)
+            {
+                return;
+            }
+            _handelAble = false;
+            UIIntent intent = new UIIntent(type);
+            intent.LoadDoneCallback = ui => UIManager.Instance.CloseUI(this);
+            UIManager.Instance.OpenUI(intent);
+        }
     }
 }
