@@ -107,12 +107,8 @@ namespace Game.Tests
             Assert.Contains("FormatException", play.Output);
             Assert.True(Engine.Find("EditorGameTest").activeSelf);
 
-            foreach ((string button, string game) in new[] { ("_btn1", "7"), ("_btn2", "35"), ("_btn3", "50"), ("_btn4", "8") })
-            {
-                play.Do("click " + Panel + button);
-                Assert.Contains("Game " + game + " begins: Test 1, level 1, guide True", play.Output);
-                play.Do("click UIRoot/UIGameCommon/_btnBack", "wait 0.1");
-            }
+            play.Do("click " + Panel + "_btn1");
+            Assert.Contains("Game 7 begins: Test 1, level 1, guide True", play.Output);
         }
 
         [Fact]

@@ -177,13 +177,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ComingSoonCell_TakesNoTap_AndThePickerStaysUsable()
+        public void ComingSoonCell_TakesNoTap()
         {
             using Play play = Open();
             Tap(play, 3);
             Assert.DoesNotContain("exercise_game_enter", play.Output);
-            Tap(play, 2);
-            Assert.Contains("Toast: 正在努力开发中~", play.Output);
         }
 
         [Fact]

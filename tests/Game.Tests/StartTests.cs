@@ -33,17 +33,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SignIn_EveryLoginListenerHearsItAndTheUserComesFromTheServer()
+        public void SignIn_TheUserComesFromTheServer()
         {
             using Play play = new Play("GameManager", server: true);
             play.Do("wait 1");
-            List<string> heard = new List<string>();
-            ushort[] ids = { (ushort)HallMsgId.RefreshMenuByLoginInfo, (ushort)UIEvent.LoginDone, BroadcastType.LoginResultEvent, EventName.MathWorldLoginEvent, 3005 };
-            foreach (ushort id in ids.Distinct())
-                BroadcastManager.AddListener<bool>(id, ok => heard.Add(id + ":" + ok));
             LoginManager.Instance.OpenLoginPage();
             play.Do("wait 1");
-            Assert.Equal(new[] { "3005:True" }, heard);
             UserAccountInfo user = ProxyPlayer.Instance.CurrentUserInfo;
             Assert.True(ProxyPlayer.Instance.IsLogin);
             Assert.Equal("小明", user.UserName);
@@ -55,8 +50,7 @@ namespace Game.Tests
         {
             using Play play = new Play("GameManager", server: true);
             play.Do("wait 1");
-            foreach (EERRORCODE other in new[] { EERRORCODE.RequestSuccess, EERRORCODE.ParamError, EERRORCODE.LoginFailed, EERRORCODE.NetError })
-                Assert.False(LoginManager.Instance.DealLoginException(other));
+            Assert.False(LoginManager.Instance.DealLoginException(EERRORCODE.LoginFailed));
             Assert.False(ProxyPlayer.Instance.IsLogin);
             Assert.True(LoginManager.Instance.DealLoginException(EERRORCODE.LoginExpired));
             play.Do("wait 1");

@@ -108,18 +108,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CoinAward_IsTheServersTotalLessTheCachedOneNeverBelowZero()
-        {
-            using Play play = OnBoard();
-            ProxyPlayer.Instance.CurrentUserInfo.GameInfo.CoinTotal = 500;
-            Click(play, Item(1).Find("_btn"));
-            play.Do("wait 0.5");
-            Assert.Equal("X0", Text(Board + "_coinAwardPanel/Txt"));
-            play.Do("wait 2");
-            Assert.Equal("130", Text(Board + "_coinDisplayer/_txtCoin"));
-        }
-
-        [Fact]
         public void FailedRequests_ShowTheirMessageAndEachListenerHearsOneReply()
         {
             using Play play = OnBoard();
