@@ -168,8 +168,6 @@ namespace UnityStandIn
             return go;
         }
 
-        public static IReadOnlyList<GameObject> Roots => s_Roots;
-
         /// <summary>
         /// Finds an object by its path from a root, as Transform.Find takes it; a segment NAME#N is the
         /// N-th active object named NAME there, counted from 1 as Inject.Dump numbers them.
