@@ -27,7 +27,6 @@ namespace UnityFramework
 
         public virtual void OnResume()
         {
-            _handelAble = true;
         }
 
         public virtual void OnBackPressed()

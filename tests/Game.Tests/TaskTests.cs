@@ -93,6 +93,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CoinPanel_KeepsTheBoardLockedUntilItGoes_ThenClaimAllShowsItsOwnAmount()
+        {
+            using Play play = OnBoard();
+            Click(play, Item(1).Find("_btn"));
+            play.Do("wait 0.5", "click " + Board + "_taskContent/_getAllRewardBtn", "wait 0.5");
+            Assert.DoesNotContain("get_all_task_reward", play.Output);
+            play.Do("wait 1.5", "click " + Board + "_taskContent/_getAllRewardBtn", "wait 0.5");
+            Assert.Equal("X15", Text(Board + "_coinAwardPanel/Txt"));
+            play.Do("wait 2");
+            Assert.Equal(play.Server.State.FindUser("10001").GameInfo.CoinTotal + "", Text(Board + "_coinDisplayer/_txtCoin"));
+        }
+
+        [Fact]
         public void ClaimAll_ClaimsEveryWaitingTaskAndThenTheButtonIsOff()
         {
             using Play play = Menu();
