@@ -13,6 +13,7 @@ public class GameManager : MonoBehaviour
     public static GameManager Instance { get; private set; }
 
     private bool _showedExperienceTip;
+    private bool _userRestored;
 
     private void Awake()
     {
@@ -31,6 +32,7 @@ public class GameManager : MonoBehaviour
         yield return UIManager.Instance.Init();
         yield return ConfigManager.Instance.Init();
         ProxyPlayer.Instance.LoadLocalUserInfo();
+        _userRestored = true;
         GameRest.Instance.Init();
         InvokeRepeating("OnSecondPassed", 1f, 1f);
         TeenagerLockTimeUtil.Instance.Init();
@@ -44,7 +46,11 @@ public class GameManager : MonoBehaviour
     private void OnDestroy()
     {
         BroadcastManager.RemoveListener<bool>((ushort)HallMsgId.RefreshMenuByLoginInfo, OnLogin);
-        ProxyPlayer.Instance.SaveLocalUserInfo();
+        // Before IE_Init restored the saved user, the current one is an empty guest: saving it would wipe the saved user.
+        if (_userRestored)
+        {
+            ProxyPlayer.Instance.SaveLocalUserInfo();
+        }
     }
 
     public void SetShowedExperienceTip()

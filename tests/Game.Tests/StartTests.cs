@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using ResourcePackage;
 using UnityEngine.UI;
 using UnityFramework;
@@ -14,7 +15,7 @@ namespace Game.Tests
         static string Text(string path) => Engine.Find(path).GetComponent<Text>().text;
 
         [Fact]
-        public void Game_StartsToTheMainMenuWithTheSavedUsersCoins()
+        public void Game_StartsToTheMainMenuWithTheSavedUsersCoins_EvenAfterARunThatQuitAtOnce()
         {
             string data;
             using (Play first = new Play("GameManager", server: true))
@@ -26,6 +27,10 @@ namespace Game.Tests
                 data = first.Quit();
             }
             Assert.Contains("LocalUserInfo", File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")));
+            // A new process holds no user until the start restores the saved one; this run quits before that.
+            typeof(ProxyPlayer).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            using (Play quick = new Play("GameManager", server: true, dataPath: data))
+                quick.Quit();
             using Play play = new Play("GameManager", server: true, dataPath: data);
             play.Do("wait 1");
             Assert.Equal("120", Text("UIRoot/UIMainMenu/_txtCoin"));
