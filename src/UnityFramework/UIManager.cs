@@ -166,6 +166,7 @@ namespace UnityFramework
                 case EUITYPE.LoadingSimple:
                     return 3;
                 case EUITYPE.TipWindow:
+                case EUITYPE.ExperienceActivate:
                 case EUITYPE.UpgradeDialog:
                 case EUITYPE.ParentLock:
                 case EUITYPE.Rest:
