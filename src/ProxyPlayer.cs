@@ -90,10 +90,7 @@ public class ProxyPlayer
         Login(ConfigManager.Instance.GetString("TestAccount"), ConfigManager.Instance.GetString("TestPassword"));
     }
 
-    /// <summary>
-    /// Signs in; on success the server's user becomes the current user and is saved. Today's
-    /// lesson count stays, as it belongs to this device.
-    /// </summary>
+    /// <summary>Signs in; on success the server's user becomes the current user and is saved.</summary>
     public void Login(string mobile, string password)
     {
         Dictionary<string, string> form = new Dictionary<string, string>();
@@ -107,10 +104,7 @@ public class ProxyPlayer
             {
                 UserAccountInfo user = new UserAccountInfo(result.ResultData["user"] as Hashtable);
                 user.PAuth = HashtableUtility.GetSafeStringValue(result.ResultData, "pauth");
-                user.TodayLearnPlayTimes = _currentUserInfo.TodayLearnPlayTimes;
-                user.LearnPlayDate = _currentUserInfo.LearnPlayDate;
-                _currentUserInfo = user;
-                SaveLocalUserInfo();
+                SetCurrentUser(user);
             }
             else
             {
@@ -123,7 +117,15 @@ public class ProxyPlayer
     /// <summary>Forgets the signed-in user: the guest becomes current and is saved.</summary>
     public void Logout()
     {
-        _currentUserInfo = new UserAccountInfo(null);
+        SetCurrentUser(new UserAccountInfo(null));
+    }
+
+    /// <summary>Makes the user current and saves it. Today's lesson count stays, as it belongs to this device.</summary>
+    private void SetCurrentUser(UserAccountInfo user)
+    {
+        user.TodayLearnPlayTimes = _currentUserInfo.TodayLearnPlayTimes;
+        user.LearnPlayDate = _currentUserInfo.LearnPlayDate;
+        _currentUserInfo = user;
         SaveLocalUserInfo();
     }
 

@@ -92,6 +92,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ExpiredSignIn_KeepsTodaysLessonCount_SoTheDailyLimitHolds()
+        {
+            using Play play = Start();
+            play.Server.State.FindUser("10001").RestPlayTimes = 1;
+            LoginManager.Instance.OpenLoginPage();
+            play.Do("wait 1");
+            ProxyPlayer.Instance.AddTodayLearnPlayTimes();
+            Assert.True(LoginManager.Instance.DealLoginException(EERRORCODE.LoginExpired));
+            play.Do("wait 1");
+            Assert.True(ProxyPlayer.Instance.IsLogin);
+            Assert.False(GameRest.Instance.PlayTimesPermissions());
+        }
+
+        [Fact]
         public void DailyUse_LocksAfter40Minutes_AndOnlyTheRightAnswerGrants40More()
         {
             using Play play = Start();
