@@ -1,12 +1,10 @@
 using System.Collections;
-using System.IO;
 using UnityEngine;
 
 namespace UnityFramework
 {
     /// <summary>
-    /// Loads asset bundles. A bundle is a folder named after it (built in under
-    /// Assets/ResourcesHot/, or under the hot-update path) holding one file per asset.
+    /// Loads asset bundles: built in under Assets/ResourcesHot/, or under the hot-update path.
     /// </summary>
     public class ResourcesManager
     {
@@ -41,20 +39,27 @@ namespace UnityFramework
         private IEnumerator ILoad(AssetItem item)
         {
             yield return null;
-            string dir = item.IsHotUpdate
-                ? ResourcesHotUpdateManager.Instance.HotUpdatePath + "/" + item.AssetBundleName + "/"
-                : Path.Combine(UnityStandIn.Engine.ProjectRoot, "Assets", "ResourcesHot", item.AssetBundleName) + "/";
+            // A hot bundle that is not downloaded yet loads from its built-in copy.
+            AssetBundle bundle = item.IsHotUpdate ? AssetBundle.LoadFromFile(ResourcesHotUpdateManager.Instance.HotUpdatePath + "/" + item.AssetBundleName) : null;
+            if (bundle == null)
+            {
+                bundle = AssetBundle.LoadFromFile(Application.dataPath + "/ResourcesHot/" + item.AssetBundleName);
+            }
             item.AssetStage = EASSETSTAGE.LOADED;
             foreach (string name in item.AssetNameList)
             {
-                Object asset = UnityStandIn.Layout.LoadAsset(dir + name, typeof(Object));
+                Object asset = bundle != null ? bundle.LoadAsset(name) : null;
                 if (asset == null)
                 {
-                    Debug.LogError("ResourcesManager: no asset " + dir + name);
+                    Debug.LogError("ResourcesManager: no asset " + item.AssetBundleName + "/" + name);
                     item.AssetStage = EASSETSTAGE.LOAD_FAILED;
                     break;
                 }
                 item.AssetObjectDic[name] = asset;
+            }
+            if (bundle != null)
+            {
+                bundle.Unload(false);
             }
             if (item.FinishCallBack != null)
             {

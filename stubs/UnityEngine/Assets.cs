@@ -156,4 +156,20 @@ namespace UnityEngine
     {
         public Vector3 ScreenToWorldPoint(Vector3 position) => position;
     }
+
+    /// <summary>A bundle is a folder holding one file per asset (a layout, .png or .wav), named after the asset.</summary>
+    public class AssetBundle : Object
+    {
+        string m_Dir;
+
+        /// <summary>Null when there is no such bundle.</summary>
+        public static AssetBundle LoadFromFile(string path) => Directory.Exists(path) ? new AssetBundle { m_Dir = path, name = Path.GetFileName(path) } : null;
+
+        public Object LoadAsset(string name) => UnityStandIn.Layout.LoadAsset(Path.Combine(m_Dir, name), typeof(Object));
+
+        /// <summary>Nothing is held here; assets already loaded stay either way.</summary>
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+        }
+    }
 }

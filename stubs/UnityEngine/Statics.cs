@@ -88,6 +88,9 @@ namespace UnityEngine
 
         public static string persistentDataPath => s_PersistentDataPath;
 
+        /// <summary>The project's Assets folder, as in the editor.</summary>
+        public static string dataPath => Path.Combine(Engine.ProjectRoot, "Assets");
+
         public static string streamingAssetsPath => Path.Combine(Engine.ProjectRoot, "Assets", "StreamingAssets");
     }
 

@@ -59,7 +59,6 @@ namespace Game.Tests
 {
     using System.Linq;
     using UnityEngine.UI;
-    using UnityFramework;
 
     public class EditorAndFunnyTests
     {
@@ -67,9 +66,9 @@ namespace Game.Tests
 
         static Text Txt(string path) => Engine.Find(path).GetComponent<Text>();
 
-        static Play Editor(string data = null)
+        static Play Editor()
         {
-            Play play = new Play("EditorGameTest", server: true, dataPath: data);
+            Play play = new Play("EditorGameTest", server: true);
             play.Do("wait 0.5");
             return play;
         }
@@ -116,16 +115,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EditorGameTest_DiyDrawsTheTypedDressOnItsLand()
+        public void EditorGameTest_DiyDrawsTheTypedDressOnItsLandFromAFreshDataFolder()
         {
-            string data;
-            using (Play game = new Play("GameManager", server: true))
-            {
-                CoroutineManager.Instance.StartCoroutine(ResourcesHotUpdateManager.Instance.IE_CheckAndDownloadRes("mathworld/dressasset", ""));
-                game.Do("wait 1");
-                data = game.Quit();
-            }
-            using Play play = Editor(data);
+            using Play play = Editor();
             play.Do("type " + Panel + "_house 1", "type " + Panel + "_roof 2", "type " + Panel + "_decorate 3||5", "click " + Panel + "_diy");
             string land = play.Dump(Panel + "landItem");
             Assert.Contains("_houseImg [Image House_1]", land);
