@@ -96,7 +96,7 @@ namespace Game.Tests
         public void CoinPanel_KeepsTheBoardLockedUntilItGoes_ThenClaimAllShowsItsOwnAmount()
         {
             using Play play = OnBoard();
-            Click(play, Item(1).Find("_btn"));
+            Claim(play, 2);
             play.Do("wait 0.5", "click " + Board + "_taskContent/_getAllRewardBtn", "wait 0.5");
             Assert.DoesNotContain("get_all_task_reward", play.Output);
             play.Do("wait 1.5", "click " + Board + "_taskContent/_getAllRewardBtn", "wait 0.5");
