@@ -54,22 +54,21 @@ namespace Player
                     Console.Write(Inject.Dump(rest == "" ? null : Target(rest)));
                     return true;
                 case "click":
-                    if (Reached(rest) && !Inject.Click(Target(rest)))
+                    if (Reached(rest) is GameObject clicked && !Inject.Click(clicked))
                         Console.WriteLine("Nothing to click at " + rest);
                     break;
                 case "down":
-                    if (Reached(rest))
-                        Inject.Down(Target(rest));
+                    if (Reached(rest) is GameObject pressed)
+                        Inject.Down(pressed);
                     break;
                 case "drag":
                 case "touch":
                 {
                     string[] a = rest.Split(' ');
                     float dx = float.Parse(a[a.Length - 2], CultureInfo.InvariantCulture), dy = float.Parse(a[a.Length - 1], CultureInfo.InvariantCulture);
-                    string path = string.Join(" ", a, 0, a.Length - 2);
-                    if (!Reached(path))
+                    GameObject go = Reached(string.Join(" ", a, 0, a.Length - 2));
+                    if (go == null)
                         return true;
-                    GameObject go = Target(path);
                     if (words[0] == "drag")
                         Inject.Drag(go, dx, dy);
                     else
@@ -103,13 +102,13 @@ namespace Player
             return true;
         }
 
-        /// <summary>A pointer reaches the object only when nothing drawn above it takes the pointer there.</summary>
-        static bool Reached(string path)
+        /// <summary>The object at the path, or null when something drawn above it takes the pointer there.</summary>
+        static GameObject Reached(string path)
         {
-            GameObject blocker = Inject.Blocker(Target(path));
+            GameObject go = Target(path), blocker = Inject.Blocker(go);
             if (blocker != null)
                 Console.WriteLine("Blocked by " + Inject.PathOf(blocker));
-            return blocker == null;
+            return blocker == null ? go : null;
         }
 
         static GameObject Target(string path)
