@@ -121,10 +121,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LessonWindow_ListsTheLevels_AChosenLevelEndsWithTheGainsFlyingIn_AndThePickerReturnsWithTheWindow()
+        public void LessonWindow_CoversTheListUntilClosed_ListsTheLevels_AChosenLevelEndsWithTheGainsFlyingIn_AndThePickerReturnsWithTheWindow()
         {
             using Play play = Open(signIn: true);
-            OpenLesson(play, 9);
+            OpenLesson(play, 10);
+            Tap(play, 13);
+            Assert.Equal("比一比", Text(Win + "/_txtName"));
+            Assert.Contains("Blocked by " + Win, play.Output);
+            play.Do("click " + Win + "/_btnClose", "wait 0.5");
+            Tap(play, 9);
             Assert.Equal(new[] { "数一数 视频", "数一数 第1关", "数一数 第2关" }, Enumerable.Range(0, 3).Select(i => Text(Win + "/_btnLevels" + i + "/Text")));
             Assert.False(Engine.Find(Win + "/_btnLevels3").activeSelf);
             play.Do("click " + Win + "/_btnLevels1", "wait 0.2");

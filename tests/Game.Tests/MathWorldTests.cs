@@ -109,6 +109,7 @@ namespace Game.Tests
             Assert.Null(Find("UIRoot/UIMathWorldCityList"));
             User user = play.Server.State.FindUser("10001");
             Assert.Equal(new[] { "1" }, user.GameInfo.UnlockCityIds);
+            Assert.Equal((1, "6"), (user.Dresses["Decorate"]["6"], user.NewTags["Decorate"].Single()));
             Assert.Contains("hot/mathworld/dressasset/DressProvider.json -> 200", play.Output);
         }
 
@@ -231,27 +232,28 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Diy_NewTagUndoAndANonSaleItemDisabledWhenNoneIsLeft()
+        public void Diy_NewTagCountsUndoAndANonSaleShortfall()
         {
             using Play play = OpenLand("1", City1(dressed: true) + (user =>
             {
                 user.Dresses["Decorate"] = new Dictionary<string, int> { { "6", 1 } };
                 user.NewTags["Decorate"] = new List<string> { "6" };
             }));
-            const string cell = Diy + "_dressListParent/DecorateList/_content/CellTemplate(Clone)/";
             play.Do("click " + Diy + "_tagParent/DecorateTag/Btn");
-            Assert.True(Shown(cell + "NewTag"));
+            Assert.Equal("1", Cell("Decorate", 0, "_countTxt"));
+            Assert.True(Shown(Diy + "_dressListParent/DecorateList/_content/CellTemplate(Clone)/NewTag"));
             Drag(play, "Decorate", 0, "_decorateConstituency0");
             Assert.Empty(play.Server.State.FindUser("10001").NewTags["Decorate"]);
-            Assert.True(Shown(cell + "_disableTag"));
-            Assert.False(Shown(cell + "_coinIcon"));
+            Assert.Equal("-1", Cell("Decorate", 0, "_coinTxt"));
             play.Do("click " + Diy + "_dressPanel/_undoBtn");
-            Assert.False(Shown(Diy + "_dressPanel/_decorateImg0") || Shown(cell + "_disableTag"));
+            Assert.False(Shown(Diy + "_dressPanel/_decorateImg0"));
+            Assert.Equal("1", Cell("Decorate", 0, "_countTxt"));
             Drag(play, "Decorate", 0, "_decorateConstituency0");
             Drag(play, "Decorate", 0, "_decorateConstituency1");
-            Assert.False(Shown(Diy + "_dressPanel/_decorateImg1"));
             play.Do("click " + Diy + "_dressPanel/_okBtn", "wait 0.5");
-            Assert.Equal("6", play.Server.State.FindUser("10001").Cities["1"]["1"].Decorate.Values.Single());
+            Assert.Contains("Toast: 要购买的物品是非卖品", play.Output);
+            Assert.Empty(play.Server.State.FindUser("10001").Cities["1"]["1"].Decorate);
+            Assert.False(Shown(Diy + "_dressPanel/_decorateImg0"));
         }
     }
 }
