@@ -36,9 +36,10 @@ public class NumberAudioPlayer : MonoBehaviour
 
     public float Play(int number)
     {
-        // 0 to 10 each have a single clip, played without a coroutine or Stop.
+        // 0 to 10 each have a single clip, played without a coroutine.
         if (number >=0 && number <= TEN_AUDIO_INDEX)
         {
+            Stop();
             AudioClip clip = _numberAudios[number];
             AudioManager.Instance.PlaySound(clip);
              

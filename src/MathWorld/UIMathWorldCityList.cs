@@ -621,18 +621,21 @@ namespace MathWorld
             yield return new WaitForSeconds(0.1f);
             MathWorldCityData cityData = _cityDataDic[cityId];
             Callback onCancelLoading = null;
+            bool isCancel = false;
             // The handler removes itself so that cancelling reports false only once; on normal
             // completion it is removed before true is reported.
             onCancelLoading = () =>
             {
                 BroadcastManager.RemoveListener(BroadcastType.CancelLoadingUI, onCancelLoading);
+                isCancel = true;
                 result?.Invoke(false);
                 UIManager.Instance.CloseUI(EUITYPE.LoadingSimple);
             };
             BroadcastManager.AddListener(BroadcastType.CancelLoadingUI, onCancelLoading);
             // No result from the download is checked, so finishing without a cancel counts as
-            // success.
+            // success; after a cancel nothing more is reported.
             yield return ResourcesHotUpdateManager.Instance.IE_CheckAndDownloadRes("mathworld/dressasset", cityData.AssetBundleName);
+            if (isCancel) yield break;
             BroadcastManager.RemoveListener(BroadcastType.CancelLoadingUI, onCancelLoading);
             UIManager.Instance.CloseUI(EUITYPE.LoadingSimple);
             result?.Invoke(true);

@@ -61,10 +61,22 @@ namespace Game.Tests
             GameObject go = Engine.AddToScene(Layout.LoadPrefab(Path.Combine(Engine.ProjectRoot, "tests", "Game.Tests", "Data", "NumberAudioPlayer.json")));
             float length = go.GetComponent<NumberAudioPlayer>().Play(number);
             play.Do("wait 5");
-            string[] played = play.Output.Split('\n').Where(l => l.StartsWith("Audio: play sound")).Select(l => l.Split(' ')[3]).ToArray();
-            Assert.Equal(spoken.Split(' '), played);
+            Assert.Equal(spoken.Split(' '), Played(play));
             float expected = spoken.Split(' ').Sum(n => n == "ten" ? 0.6f : n == "hundred" ? 0.8f : 0.5f + int.Parse(n) * 0.1f);
             Assert.Equal(expected, length, 3);
+        }
+
+        static string[] Played(Play play) => play.Output.Split('\n').Where(l => l.StartsWith("Audio: play sound")).Select(l => l.Split(' ')[3]).ToArray();
+
+        [Fact]
+        public void NumberAudioPlayer_ANumberPlayedDuringAnotherStopsItsDigitsStillToCome()
+        {
+            using Play play = new Play("Test1");
+            NumberAudioPlayer player = Engine.AddToScene(Layout.LoadPrefab(Path.Combine(Engine.ProjectRoot, "tests", "Game.Tests", "Data", "NumberAudioPlayer.json"))).GetComponent<NumberAudioPlayer>();
+            player.Play(14);
+            player.Play(7);
+            play.Do("wait 5");
+            Assert.Equal(new[] { "ten", "7" }, Played(play));
         }
 
         [Fact]

@@ -114,6 +114,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CityList_BackWhileTheCitysResourcesDownloadCancelsEnteringIt()
+        {
+            using Play play = Open();
+            play.Do("click " + List + "Ring/City1/_btn");
+            for (int i = 0; i < 150 && !play.Output.Contains("mathworld/dressasset"); i++)
+                play.Do("wait 0.03");
+            play.Do("key Escape", "wait 2");
+            Assert.Null(Find("UIRoot/UILoadingSimple"));
+            Assert.Null(Find("UIRoot/UIMathWorldCityMap"));
+            play.Do("click " + List + "Ring/City1/_btn", "wait 3");
+            Assert.NotNull(Find(Map + "City1(Clone)"));
+        }
+
+        [Fact]
         public void CityList_UnlockedCityOpensItsMapDrawnFromTheArchive_BackReturnsToTheList()
         {
             using Play play = Open(City1(dressed: true));
