@@ -28,6 +28,7 @@ public class HeadDisplayer : MonoBehaviour
         SetHead(headId);
         if (isShowHeadDress)
         {
+            _headDressImg.gameObject.SetActive(true);
             SetHeadDress(headDressId);
         }
         else

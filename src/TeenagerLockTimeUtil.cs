@@ -90,9 +90,14 @@ public class TeenagerLockTimeUtil : MonoBehaviour
             {
                 XMDebug.Log(XMDebug.COLOR.BLUE, "到0点，重置已使用时间");
                 _midnightTimer = 0;
-                // Used time is cleared at midnight and the next midnight timer is set up.
+                // Used time is cleared at midnight, the next midnight timer is set up, and the
+                // 6-22 window moves to the new day and is checked again.
                 _adPassedSec = 0;
                 CheckCurTimeIsMidNight();
+                DateTime now = DateTime.Now;
+                restTimeLockStart = new DateTime(now.Year, now.Month, now.Day, 6, 0, 0);
+                restTimeLockEnd = new DateTime(now.Year, now.Month, now.Day, 22, 0, 0);
+                CheckCurTimeInRestTime();
             }
         }
     }

@@ -170,8 +170,7 @@ public class UIExerciseChoose : UIBase
         _handelAble = false;
 
         var info = _scrolerDatas[dataIndex];
-        // A tap on the placeholder leaves _handelAble false, so later taps are ignored until
-        // OnResume runs.
+        // A tap on the placeholder does nothing and leaves input open.
         if (info != null)
         {
             UmengHandle.Instance.Event(UmengEvent.exercise_game_enter, info.Data.Name);
@@ -218,6 +217,10 @@ public class UIExerciseChoose : UIBase
             {
                 ProxyPlayer.Instance.CheckSectionPayed(OnCheckPayDone);
             });
+        }
+        else
+        {
+            _handelAble = true;
         }
     }
 
@@ -415,6 +418,7 @@ public class UIExerciseChoose : UIBase
         intent.HistoryScore = info.UserInfo.Score;
         intent.GameID = info.GameData.Id;
 
+        _isShowingGuide = false;
         GameController.Instance.Begin(intent);
     }
 }

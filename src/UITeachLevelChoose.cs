@@ -191,6 +191,7 @@ public class UITeachLevelChoose : UIBase
         UITeachScrollItemData emptyItemData = new UITeachScrollItemData() { Type = EUITEACHLEVELITEMTYPE.Empty };
         UITeachScrollItemData comingSoonItemData = new UITeachScrollItemData() { Type = EUITEACHLEVELITEMTYPE.ComingSoon };
         string lastSelectLessonID = "";
+        _lastSelectIndex = -1;
         // The last chosen lesson is saved per user id, so each account restores its own selection.
         string keyLast = SAVE_KEY_LAST_LESSON_ID + ProxyPlayer.Instance.CurrentUserInfo.Id;
         if (PlayerPrefs.HasKey(keyLast))
@@ -542,6 +543,8 @@ public class UITeachLevelChoose : UIBase
             intent.LevelIndex = level.IndexInGame;
             GameController.Instance.Begin(intent);
         };
+        _guide.SetActive(false);
+        _isShowingGuide = false;
         UIManager.Instance.OpenUI(loadingIntet);
     }
 

@@ -29,6 +29,7 @@ public class test : MonoBehaviour {
 
     private void OnDisable()
     {
+        Btn.onClick.RemoveListener(OnClick);
     }
 
     private void OnDestroy()
@@ -81,13 +82,13 @@ public class test : MonoBehaviour {
     {
         string dirPath = Path.Combine(Application.persistentDataPath, "test");
         string srcPath1 = Path.Combine(Application.streamingAssetsPath, "big.png");
-        string targetPath = Path.Combine(Application.persistentDataPath, "big.png");
+        string targetPath = Path.Combine(dirPath, "big.png");
         if (File.Exists(targetPath))
             File.Delete(targetPath);
         yield return CopyFileToPath(srcPath1, dirPath, "big.png");
 
         string srcPath2 = Path.Combine(Application.streamingAssetsPath, "small.png");
-        string targetPath2 = Path.Combine(Application.persistentDataPath, "small.png");
+        string targetPath2 = Path.Combine(dirPath, "small.png");
         if (File.Exists(targetPath2))
             File.Delete(targetPath2);
         yield return CopyFileToPath(srcPath2, dirPath, "small.png"); 

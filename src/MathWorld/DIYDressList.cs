@@ -227,9 +227,9 @@ namespace MathWorld
         /// <param name="dressId"></param>
         private void AddDressToShowList(string dressId)
         {
-            // Inserts after the last non-new item whose numeric Id is at most the new Id. For
-            // example, shown ids 2, 5, 9 and new id 6 give index 2. A non-numeric Id is appended
-            // at the end.
+            // Inserts after the last non-new item whose numeric Id is at most the new Id, or after
+            // the new items at the front when there is none. For example, shown ids 2, 5, 9 and
+            // new id 6 give index 2. A non-numeric Id is appended at the end.
             if (!IsDressInShowList(dressId))
             {
                 var data = ProxyMathWorld.Instance.DressXmlData.GetDataById(_dressType, dressId);
@@ -238,6 +238,7 @@ namespace MathWorld
                 //这里判断是为了获取到比当前装扮物Id比当前装扮物大的数据 然后少到该装扮物的位置
                 if (int.TryParse(data.Id, out newId))
                 {
+                    insetIndex = 0;
                     for (int i = 0; i < _showDressDataList.Count; i++)
                     {
                         var oldId = 0;
@@ -250,6 +251,10 @@ namespace MathWorld
                                     insetIndex = i + 1;
                                 }    
                             }    
+                        }
+                        else if (insetIndex == i)
+                        {
+                            insetIndex = i + 1;
                         }
                     }
                 }

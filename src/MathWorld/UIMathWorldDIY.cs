@@ -566,9 +566,14 @@ namespace MathWorld
             }
             _previewDic[type][id] += count;
             // The list amount moves opposite to the preview count, so picking an item lowers its
-            // shown amount by one. This always uses the currently selected tag list, which is
-            // assumed to hold this id.
-            _currentDressTagList.DressList.AddDressInfoAmount(id,-count);
+            // shown amount by one. The list of the item's own type is changed.
+            foreach (var tagList in _dressTagListArray)
+            {
+                if (tagList.DressType == type)
+                {
+                    tagList.DressList.AddDressInfoAmount(id,-count);
+                }
+            }
         }
 
         private void OnUndoDressCallback()
