@@ -58,13 +58,15 @@ namespace Game.Tests
         public void NumberAudioPlayer_PlaysTheSpokenClipsInTurnAndReturnsTheirLength(int number, string spoken)
         {
             using Play play = new Play("Test1");
-            GameObject go = Engine.AddToScene(Layout.LoadPrefab(Path.Combine(Engine.ProjectRoot, "tests", "Game.Tests", "Data", "NumberAudioPlayer.json")));
-            float length = go.GetComponent<NumberAudioPlayer>().Play(number);
+            float length = NumberPlayer().Play(number);
             play.Do("wait 5");
             Assert.Equal(spoken.Split(' '), Played(play));
             float expected = spoken.Split(' ').Sum(n => n == "ten" ? 0.6f : n == "hundred" ? 0.8f : 0.5f + int.Parse(n) * 0.1f);
             Assert.Equal(expected, length, 3);
         }
+
+        /// <summary>A number player from the test layout, with a clip per digit, ten and hundred.</summary>
+        static NumberAudioPlayer NumberPlayer() => Engine.AddToScene(Layout.LoadPrefab(Path.Combine(Engine.ProjectRoot, "tests", "Game.Tests", "Data", "NumberAudioPlayer.json"))).GetComponent<NumberAudioPlayer>();
 
         static string[] Played(Play play) => play.Output.Split('\n').Where(l => l.StartsWith("Audio: play sound")).Select(l => l.Split(' ')[3]).ToArray();
 
@@ -72,7 +74,7 @@ namespace Game.Tests
         public void NumberAudioPlayer_ANumberPlayedDuringAnotherStopsItsDigitsStillToCome()
         {
             using Play play = new Play("Test1");
-            NumberAudioPlayer player = Engine.AddToScene(Layout.LoadPrefab(Path.Combine(Engine.ProjectRoot, "tests", "Game.Tests", "Data", "NumberAudioPlayer.json"))).GetComponent<NumberAudioPlayer>();
+            NumberAudioPlayer player = NumberPlayer();
             player.Play(14);
             player.Play(7);
             play.Do("wait 5");
@@ -83,8 +85,7 @@ namespace Game.Tests
         public void NumberAudioPlayer_RefusesOneThousand()
         {
             using Play play = new Play("Test1");
-            GameObject go = Engine.AddToScene(Layout.LoadPrefab(Path.Combine(Engine.ProjectRoot, "tests", "Game.Tests", "Data", "NumberAudioPlayer.json")));
-            Assert.Equal(0f, go.GetComponent<NumberAudioPlayer>().Play(1000));
+            Assert.Equal(0f, NumberPlayer().Play(1000));
             Assert.Contains("Error: ", play.Output);
             Assert.DoesNotContain("Audio: play", play.Output);
         }
